@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 
 namespace nSpaces{
     /// <summary>
@@ -174,7 +175,7 @@ namespace nSpaces{
             if (_isActivated)
             {
                 int handle = this.Handle.ToInt32();
-                WindowUtilities.startBSHotkeyService(handle);
+                WindowUtilities.startBriririxServiceInThread(handle);
             }
             _isActivated = false;
         }

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Threading;
 using System.Diagnostics;
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 using nSpaces.Properties;
 using Onyeyiri;
 using System.Text;

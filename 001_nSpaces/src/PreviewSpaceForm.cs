@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 namespace nSpaces {
     /// <summary>
     /// Full-screen preview of one space; releasing Shift or Control closes it and switches to that

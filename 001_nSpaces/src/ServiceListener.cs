@@ -4,6 +4,7 @@ using System.Text;
 using Onyeyiri;
 
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32.SafeHandles;
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 
 namespace nSpaces
 {

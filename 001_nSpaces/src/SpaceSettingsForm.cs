@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using nSpaces.Properties;
 using nSpaces.Utilities;
+using BS_Hotkey_Hook_Service;
 using Microsoft.Win32;
 namespace nSpaces
 {
@@ -81,9 +82,9 @@ namespace nSpaces
         {
             InitializeComponent();
             _WallpaperStyleType = new ArrayList();
-            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperStyle.Center, "Center"));
-            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperStyle.Stretched, "Stretched"));
-            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperStyle.Tile, "Tile"));
+            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperUtilities.WallpaperStyle.Centered, "Center"));
+            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperUtilities.WallpaperStyle.Stretched, "Stretched"));
+            _WallpaperStyleType.Add(new DictionaryEntry((int)WallpaperUtilities.WallpaperStyle.Tiled, "Tile"));
             _LabelPostion = new ArrayList();
             _LabelPostion.Add(new DictionaryEntry((int)TagPostion.None, "None"));
             _LabelPostion.Add(new DictionaryEntry((int)TagPostion.TopLeft, "TopLeft"));

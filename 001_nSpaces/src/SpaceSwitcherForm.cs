@@ -216,4 +216,123 @@ namespace nSpaces
         }
     }
     #endregion
+
+    /// <summary>
+    /// Thumbnails of all spaces in the switcher's rows and columns; a click, or Enter, switches to
+    /// a space, asking its password first; Escape closes.
+    /// </summary>
+    public class SpaceSwitcherForm : Form
+    {
+        public delegate void ClosedHandler();
+        public new event ClosedHandler Closed;
+
+        private Spaces _spaces;
+        private BS_Hotkey_Hook_Service.Setting _setting;
+
+        public SpaceSwitcherForm(Spaces spaces, BS_Hotkey_Hook_Service.Setting setting)
+        {
+            _spaces = spaces;
+            _setting = setting;
+            this.Text = SpaceSwitcherFormConstants.FORM_TITLE;
+            this.Icon = nSpaces.Properties.Resources.logo;
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.ShowInTaskbar = false;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.TopMost = true;
+            this.AutoScroll = true;
+            this.KeyPreview = true;
+            this.BackColor = Color.FromArgb(SpaceSwitcherFormConstants.FORM_BACKCOLOR_R,
+                SpaceSwitcherFormConstants.FORM_BACKCOLOR_G, SpaceSwitcherFormConstants.FORM_BACKCOLOR_B);
+            this.ClientSize = new Size(SpaceSwitcherFormConstants.FORM_WIDTH, SpaceSwitcherFormConstants.FORM_HEIGTH);
+            this.KeyUp += new KeyEventHandler(SpaceSwitcherForm_KeyUp);
+            this.FormClosed += new FormClosedEventHandler(SpaceSwitcherForm_FormClosed);
+            initSpaceLayout();
+        }
+
+        private void initSpaceLayout()
+        {
+            int count = _spaces.Count, index = 0;
+            String[] names = new String[count], tags = new String[count];
+            Image[] images = new Image[count];
+            bool[] isLocked = new bool[count];
+            foreach (Space sp in _spaces)
+            {
+                names[index] = sp.name;
+                tags[index] = sp.tag.name;
+                images[index] = _setting.isBackgroundImageShowed ? sp.getImage() : null;
+                isLocked[index] = sp.password.Length > 0;
+                index += 1;
+            }
+            SpaceLayout layout = new SpaceLayout(_setting.SwitcherRows, _setting.SwitcherCols, names, tags, images, isLocked);
+            layout.ThumbnailWidth = SpaceSwitcherFormConstants.SPACE_THUMBNAIL_WIDTH;
+            layout.ThumbnailHeight = SpaceSwitcherFormConstants.SPACE_THUMBNAIL_HEIGTH;
+            WindowUtilities.setSpaceLayout(layout, this, new SpaceLayout.KeyUpEventHandler(box_KeyUp),
+                new SpaceLayout.ClickEventHandler(box_Click), new SpaceLayout.DragDropEventHandler(box_DragDrop), 10, 0, false);
+            if (layout.Width > this.ClientSize.Width || layout.Height > this.ClientSize.Height)
+            {
+                this.ClientSize = new Size(Math.Max(layout.Width, this.ClientSize.Width), Math.Max(layout.Height, this.ClientSize.Height));
+            }
+            Space current = SpaceUtilities.getCurrentSpace(_spaces);
+            if (current != null)
+            {
+                WindowUtilities.highlightSpaceLayout(current.name, Color.YellowGreen);
+            }
+        }
+
+        void SpaceSwitcherForm_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape)
+            {
+                this.Close();
+            }
+        }
+
+        void box_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter)
+            {
+                box_Click(sender, e);
+            }
+        }
+
+        void box_Click(object sender, EventArgs e)
+        {
+            Space space = null;
+            foreach (Space s in _spaces)
+            {
+                if (s.name.Equals(((Button)sender).Name))
+                {
+                    space = s;
+                    break;
+                }
+            }
+            if (space.password.Length > 0)
+            {
+                bool confirmed = false;
+                PasswordForm pwdf = new PasswordForm(space);
+                pwdf.PasswordConfirmed += delegate(object o, EventArgs args) { confirmed = true; };
+                pwdf.ShowDialog();
+                if (!confirmed)
+                {
+                    return;
+                }
+            }
+            this.Close();
+            SpaceUtilities.showDesktop(space);
+        }
+
+        void box_DragDrop(object sender, DragEventArgs e)
+        {
+        }
+
+        void SpaceSwitcherForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            if (Closed != null)
+            {
+                Closed();
+            }
+        }
+    }
 }

@@ -13,7 +13,7 @@ namespace BS_Hotkey_Hook_Service
         private string _password;
 
         /// <summary>
-        /// Creates the single instance on first call. After load(), the object returned is the one
+        /// Creates the single instance on first call. After init(), the object returned is the one
         /// read from the settings file.
         /// </summary>
         public static Setting getInstance() {
@@ -26,7 +26,7 @@ namespace BS_Hotkey_Hook_Service
         private Setting() { }
 
         /// <summary>
-        /// These defaults apply until load() runs; the three hotkeys stay null until then.
+        /// These defaults apply until init() runs; the three hotkeys stay null until then.
         /// </summary>
         bool _isStartup = true;
         nSpaces.MyHotkey _myHotkey = null;
@@ -102,8 +102,31 @@ namespace BS_Hotkey_Hook_Service
             }
         }
 
-        public void load() {
+        /// <summary>
+        /// Reads the settings file; on a first run, with no file yet, the defaults of
+        /// Properties.Settings are taken and saved.
+        /// </summary>
+        public void init() {
+            if (!FileUtilities.isFileExist(FileUtilities.getSettingFilePath())) {
+                nSpaces.Properties.Settings d = nSpaces.Properties.Settings.Default;
+                _isStartup = d.startup;
+                _spaceCount = d.space_count;
+                _password = d.password;
+                _isPasswordNeeded = d.enter_password_to_exit;
+                _isBackgroundImageShowed = d.show_background_image_on_thumbnail;
+                _switcherRows = d.switcher_rows;
+                _switcherCols = d.switcher_columns;
+                _myHotkey = new nSpaces.MyHotkey(d.hotkey, d.modifiers);
+                _myShowPreHotkey = new nSpaces.MyHotkey(d.hotkey_show_pre_win, d.modifiers_show_pre_win);
+                _myShowNextHotkey = new nSpaces.MyHotkey(d.hotkey_show_next_win, d.modifiers_show_next_win);
+                save();
+            }
             loadFormUserSettings();
+        }
+
+        public void save() {
+            FileUtilities.createFolder(FileUtilities.getLocalDataPath());
+            FileUtilities.update(XMLUtilities.toXMLString(this), FileUtilities.getSettingFilePath());
         }
 
         private void loadFormUserSettings() {

@@ -1,0 +1,486 @@
+/* win32.c - stand-in for user32.dll, gdi32.dll and WmCpyDta.dll, used only when running on Linux.
+ * Built by stubs/setup.sh into bin/libwin32.so (gcc -shared -fPIC -O2 -lX11 -lpthread); Mono dllmaps point
+ * the three DLL names at it. It exports what nSpaces.Utilities.WinAPIUtilities declares, working on the
+ * X display in $DISPLAY. Messages reach Mono's Windows Forms through its X11 driver: a ClientMessage of atom
+ * _SWF_PostMessageAtom (l[0] hwnd, l[1] message, l[2] wParam, l[3] lParam) becomes a WndProc call. */
+#include <X11/Xlib.h>
+#include <X11/Xutil.h>
+#include <X11/Xatom.h>
+#include <X11/keysym.h>
+#include <pthread.h>
+#include <poll.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <time.h>
+#include <fcntl.h>
+#include <unistd.h>
+#include <sys/stat.h>
+
+#define EXPORT __attribute__((visibility("default")))
+#define WM_HOTKEY   0x312
+#define WM_COPYDATA 0x4A
+#define MAX_TAG     256
+#define MAX_DATA    65536
+#define SPOOL       "/tmp/wmcpydta-spool"
+
+/* ---- X error trapping: swap in a handler that records errors of one display, pass others on ---- */
+static pthread_mutex_t trap_lock = PTHREAD_MUTEX_INITIALIZER;
+static Display *trap_dpy;
+static int trap_code;
+static int (*trap_prev)(Display *, XErrorEvent *);
+
+static int trap_handler(Display *d, XErrorEvent *e)
+{
+    if (d == trap_dpy) { if (!trap_code) trap_code = e->error_code; return 0; }
+    return trap_prev ? trap_prev(d, e) : 0;
+}
+static void trap_begin(Display *d)
+{
+    pthread_mutex_lock(&trap_lock);
+    XSync(d, False);
+    trap_dpy = d; trap_code = 0;
+    trap_prev = XSetErrorHandler(trap_handler);
+}
+static int trap_end(Display *d)   /* returns the first X error code seen since trap_begin, 0 if none */
+{
+    XSync(d, False);
+    XSetErrorHandler(trap_prev);
+    int code = trap_code;
+    trap_dpy = NULL;
+    pthread_mutex_unlock(&trap_lock);
+    return code;
+}
+
+static Display *open_display(void)
+{
+    static pthread_once_t once = PTHREAD_ONCE_INIT;
+    pthread_once(&once, (void (*)(void))XInitThreads);
+    return XOpenDisplay(NULL);
+}
+
+/* Mono gives a form two X windows: the top-level "whole" window (title, WM_PROTOCOLS) and its only child, the
+ * "client" window, which is Form.Handle. Mono routes a posted message by l[0] and drops it unless l[0] is the
+ * Handle, so a top-level id (as found by title, or focused) is turned into its client child. */
+static Window mono_handle(Display *d, Window w)
+{
+    Window root, parent, *kids = NULL, h = w;
+    unsigned n = 0;
+    int count = 0;
+    Atom *protocols = NULL;
+    trap_begin(d);
+    if (XGetWMProtocols(d, w, &protocols, &count) && XQueryTree(d, w, &root, &parent, &kids, &n) && n == 1)
+        h = kids[0];
+    trap_end(d);
+    if (protocols) XFree(protocols);
+    if (kids) XFree(kids);
+    return h;
+}
+
+/* Post a message to a Mono Windows Forms window (the way Mono's PostMessage does it). */
+static int post_message(Display *d, Window hwnd, long msg, long wparam, long lparam)
+{
+    XEvent ev;
+    if (!hwnd) return 0;                         /* window 0 would mean "the window under the pointer" */
+    hwnd = mono_handle(d, hwnd);
+    memset(&ev, 0, sizeof ev);
+    ev.xclient.type = ClientMessage;
+    ev.xclient.display = d;
+    ev.xclient.window = hwnd;
+    ev.xclient.message_type = XInternAtom(d, "_SWF_PostMessageAtom", False);
+    ev.xclient.format = 32;
+    ev.xclient.data.l[0] = (long)hwnd;
+    ev.xclient.data.l[1] = msg;
+    ev.xclient.data.l[2] = wparam;
+    ev.xclient.data.l[3] = lparam;
+    trap_begin(d);
+    Status ok = XSendEvent(d, hwnd, False, NoEventMask, &ev);
+    XFlush(d);
+    return ok && !trap_end(d);
+}
+
+/* ================================ WmCpyDta.dll ================================ */
+static char encrypt_mode = 'd';
+static int message_id = WM_COPYDATA;
+
+EXPORT int  WmCpyDta_MaxTagLen(void)            { return MAX_TAG; }
+EXPORT int  WmCpyDta_MaxDataLen(void)           { return MAX_DATA; }
+EXPORT void WmCpyDta_SetEncrypt(char mode)      { encrypt_mode = mode; }
+EXPORT void WmCpyDta_SetMessageId(int id)       { message_id = id; }
+EXPORT int  WmCpyDta_BaseDefaultMsgId(void)     { return WM_COPYDATA; }
+
+static void spool_path(char *buf, size_t n, int id, const char *suffix)
+{
+    snprintf(buf, n, "%s/%d%s", SPOOL, id, suffix);
+}
+
+/* Spool file layout: "<tag length>\n" <tag bytes> <data bytes>. */
+EXPORT int WmCpyDta_SendMessage_sTagData(int hReceiver, int hSender, const char *tag, const char *data)
+{
+    static unsigned seed;
+    char path[256], tmp[256];
+    int id = 0, fd = -1;
+    if (!tag) tag = "";
+    if (!data) data = "";
+    if (mkdir(SPOOL, 01777) == 0) chmod(SPOOL, 01777);
+    if (!seed) seed = (unsigned)time(NULL) ^ ((unsigned)getpid() << 16);
+    for (int tries = 0; fd < 0 && tries < 100; tries++) {   /* O_EXCL reserves the id across processes */
+        id = 1 + (int)(rand_r(&seed) % 0x7ffffffe);
+        spool_path(path, sizeof path, id, "");
+        fd = open(path, O_WRONLY | O_CREAT | O_EXCL, 0666);
+    }
+    if (fd < 0) return 0;
+    close(fd);
+    spool_path(tmp, sizeof tmp, id, ".tmp");
+    FILE *f = fopen(tmp, "wb");
+    int ok = f != NULL;
+    if (f) {
+        ok = fprintf(f, "%zu\n", strlen(tag)) > 0 && fputs(tag, f) >= 0 && fputs(data, f) >= 0;
+        ok = (fclose(f) == 0) && ok;
+    }
+    ok = ok && rename(tmp, path) == 0;           /* a reader never sees half a file */
+    Display *d = ok ? open_display() : NULL;
+    ok = d && post_message(d, (Window)(unsigned)hReceiver, WM_COPYDATA, hSender, id);
+    if (d) XCloseDisplay(d);
+    if (!ok) { unlink(tmp); unlink(path); }
+    return ok;
+}
+
+static void copy_out(char *dst, int cap, const char *src, size_t len)
+{
+    if (!dst || cap <= 0) return;
+    if (len > (size_t)cap - 1) len = (size_t)cap - 1;
+    memcpy(dst, src, len);
+    dst[len] = 0;
+}
+
+EXPORT int WmCpyDta_GetMessage_sTagData(int hReceiver, int hSender, int lParam, char *tag, char *data)
+{
+    char path[256];
+    size_t taglen = 0;
+    (void)hReceiver; (void)hSender;
+    spool_path(path, sizeof path, lParam, "");
+    FILE *f = fopen(path, "rb");
+    if (!f) return 0;
+    char *buf = NULL;
+    long size = 0;
+    int ok = fscanf(f, "%zu", &taglen) == 1 && fgetc(f) == '\n';
+    if (ok) {
+        long start = ftell(f);
+        fseek(f, 0, SEEK_END);
+        size = ftell(f) - start;
+        fseek(f, start, SEEK_SET);
+        buf = malloc(size + 1);
+        ok = buf && size >= (long)taglen && fread(buf, 1, size, f) == (size_t)size;
+    }
+    fclose(f);
+    if (ok) {
+        copy_out(tag, MAX_TAG, buf, taglen);
+        copy_out(data, MAX_DATA, buf + taglen, size - taglen);
+        unlink(path);
+    }
+    free(buf);
+    return ok;
+}
+
+/* ================================ user32.dll: hot keys ================================ */
+typedef struct { intptr_t hwnd; int id, mods, vk; KeyCode code; unsigned xmods; } HotKey;
+#define MAX_HOTKEYS 256
+static HotKey hotkeys[MAX_HOTKEYS];
+static int n_hotkeys;
+static Display *hk_dpy;                 /* the hot key thread's own connection */
+static pthread_mutex_t hk_lock = PTHREAD_MUTEX_INITIALIZER;
+static const unsigned lock_variants[] = { 0, LockMask, Mod2Mask, LockMask | Mod2Mask };
+#define MOD_BITS (ShiftMask | ControlMask | Mod1Mask | Mod4Mask)
+
+static KeySym vk_to_keysym(int vk)
+{
+    static const struct { int vk; KeySym ks; } table[] = {
+        {0x08, XK_BackSpace}, {0x09, XK_Tab}, {0x0D, XK_Return}, {0x13, XK_Pause}, {0x1B, XK_Escape},
+        {0x20, XK_space}, {0x21, XK_Prior}, {0x22, XK_Next}, {0x23, XK_End}, {0x24, XK_Home},
+        {0x25, XK_Left}, {0x26, XK_Up}, {0x27, XK_Right}, {0x28, XK_Down}, {0x2C, XK_Print},
+        {0x2D, XK_Insert}, {0x2E, XK_Delete}, {0x6A, XK_KP_Multiply}, {0x6B, XK_KP_Add},
+        {0x6D, XK_KP_Subtract}, {0x6E, XK_KP_Decimal}, {0x6F, XK_KP_Divide}, {0xBA, XK_semicolon},
+        {0xBB, XK_equal}, {0xBC, XK_comma}, {0xBD, XK_minus}, {0xBE, XK_period}, {0xBF, XK_slash},
+        {0xC0, XK_grave}, {0xDB, XK_bracketleft}, {0xDC, XK_backslash}, {0xDD, XK_bracketright},
+        {0xDE, XK_apostrophe},
+    };
+    if (vk >= 0x41 && vk <= 0x5A) return XK_a + (vk - 0x41);
+    if (vk >= 0x30 && vk <= 0x39) return XK_0 + (vk - 0x30);
+    if (vk >= 0x60 && vk <= 0x69) return XK_KP_0 + (vk - 0x60);
+    if (vk >= 0x70 && vk <= 0x87) return XK_F1 + (vk - 0x70);
+    for (size_t i = 0; i < sizeof table / sizeof table[0]; i++)
+        if (table[i].vk == vk) return table[i].ks;
+    return NoSymbol;
+}
+
+static unsigned mods_to_x(int m)
+{
+    return (m & 1 ? Mod1Mask : 0) | (m & 2 ? ControlMask : 0) | (m & 4 ? ShiftMask : 0) | (m & 8 ? Mod4Mask : 0);
+}
+
+static void grab(HotKey *h, int on)   /* call with hk_lock held, inside trap_begin/trap_end */
+{
+    Window root = DefaultRootWindow(hk_dpy);
+    for (int i = 0; i < 4; i++) {
+        if (on) XGrabKey(hk_dpy, h->code, h->xmods | lock_variants[i], root, False, GrabModeAsync, GrabModeAsync);
+        else XUngrabKey(hk_dpy, h->code, h->xmods | lock_variants[i], root);
+    }
+}
+
+static void *hotkey_thread(void *arg)
+{
+    struct pollfd p = { ConnectionNumber(hk_dpy), POLLIN, 0 };
+    (void)arg;
+    for (;;) {
+        pthread_mutex_lock(&hk_lock);
+        while (XPending(hk_dpy)) {
+            XEvent ev;
+            XNextEvent(hk_dpy, &ev);
+            if (ev.type != KeyPress) continue;
+            for (int i = 0; i < n_hotkeys; i++) {
+                HotKey *h = &hotkeys[i];
+                if (h->code == ev.xkey.keycode && h->xmods == (ev.xkey.state & MOD_BITS))
+                    post_message(hk_dpy, (Window)h->hwnd, WM_HOTKEY, h->id, ((long)h->vk << 16) | h->mods);
+            }
+        }
+        pthread_mutex_unlock(&hk_lock);
+        poll(&p, 1, 200);
+    }
+    return NULL;
+}
+
+static int hotkey_start(void)   /* call with hk_lock held */
+{
+    pthread_t t;
+    if (hk_dpy) return 1;
+    if (!(hk_dpy = open_display())) return 0;
+    if (pthread_create(&t, NULL, hotkey_thread, NULL) != 0) { XCloseDisplay(hk_dpy); hk_dpy = NULL; return 0; }
+    pthread_detach(t);
+    return 1;
+}
+
+EXPORT int RegisterHotKey(intptr_t hWnd, int id, int fsModifiers, int vk)
+{
+    int ok = 0;
+    pthread_mutex_lock(&hk_lock);
+    HotKey h = { hWnd, id, fsModifiers & 0xF, vk, 0, mods_to_x(fsModifiers) };
+    KeySym ks = vk_to_keysym(vk);
+    if (ks == NoSymbol || n_hotkeys >= MAX_HOTKEYS || !hotkey_start()) goto out;
+    if (!(h.code = XKeysymToKeycode(hk_dpy, ks))) goto out;
+    for (int i = 0; i < n_hotkeys; i++)          /* taken in this process (same key, or same hwnd+id) */
+        if ((hotkeys[i].code == h.code && hotkeys[i].xmods == h.xmods) ||
+            (hotkeys[i].hwnd == hWnd && hotkeys[i].id == id)) goto out;
+    trap_begin(hk_dpy);
+    grab(&h, 1);
+    if (trap_end(hk_dpy)) {                      /* BadAccess: another X client holds the key */
+        trap_begin(hk_dpy); grab(&h, 0); trap_end(hk_dpy);
+        goto out;
+    }
+    hotkeys[n_hotkeys++] = h;
+    ok = 1;
+out:
+    pthread_mutex_unlock(&hk_lock);
+    return ok;
+}
+
+EXPORT int UnregisterHotKey(intptr_t hWnd, int id)
+{
+    int ok = 0;
+    pthread_mutex_lock(&hk_lock);
+    for (int i = 0; i < n_hotkeys; i++) {
+        if (hotkeys[i].hwnd != hWnd || hotkeys[i].id != id) continue;
+        trap_begin(hk_dpy); grab(&hotkeys[i], 0); trap_end(hk_dpy);
+        hotkeys[i] = hotkeys[--n_hotkeys];
+        ok = 1;
+        break;
+    }
+    pthread_mutex_unlock(&hk_lock);
+    return ok;
+}
+
+/* ================================ user32.dll: windows ================================ */
+static Window find_by_name(Display *d, Window w, const char *title)
+{
+    Window root, parent, *kids = NULL, found = 0;
+    unsigned n = 0;
+    char *name = NULL;
+    if (XFetchName(d, w, &name) && name) {
+        int match = strcmp(name, title) == 0;
+        XFree(name);
+        if (match) return w;
+    }
+    if (!XQueryTree(d, w, &root, &parent, &kids, &n)) return 0;
+    for (unsigned i = 0; i < n && !found; i++) found = find_by_name(d, kids[i], title);
+    if (kids) XFree(kids);
+    return found;
+}
+
+EXPORT intptr_t FindWindow(const char *lpClassName, const char *lpWindowName)
+{
+    (void)lpClassName;
+    if (!lpWindowName) return 0;
+    Display *d = open_display();
+    if (!d) return 0;
+    trap_begin(d);                               /* windows may vanish during the walk */
+    Window w = find_by_name(d, DefaultRootWindow(d), lpWindowName);
+    trap_end(d);
+    if (w) w = mono_handle(d, w);
+    XCloseDisplay(d);
+    return (intptr_t)w;
+}
+
+EXPORT intptr_t GetDesktopWindow(void)
+{
+    Display *d = open_display();
+    if (!d) return 0;
+    Window root = DefaultRootWindow(d);
+    XCloseDisplay(d);
+    return (intptr_t)root;
+}
+
+EXPORT intptr_t GetForegroundWindow(void)
+{
+    Window w = 0;
+    int revert;
+    Display *d = open_display();
+    if (!d) return 0;
+    XGetInputFocus(d, &w, &revert);
+    w = (w == None || w == PointerRoot) ? 0 : mono_handle(d, w);
+    XCloseDisplay(d);
+    return (intptr_t)w;
+}
+
+EXPORT int SetForegroundWindow(intptr_t hWnd)
+{
+    Display *d = open_display();
+    if (!d) return 0;
+    Window w = (Window)hWnd, top = w, root, parent = 0, *kids = NULL;
+    unsigned n;
+    trap_begin(d);
+    while (XQueryTree(d, top, &root, &parent, &kids, &n) && parent && parent != root) {   /* raise the top level */
+        if (kids) XFree(kids);
+        kids = NULL;
+        top = parent;
+    }
+    if (kids) XFree(kids);
+    XRaiseWindow(d, top);
+    XSetInputFocus(d, (Window)hWnd, RevertToParent, CurrentTime);
+    int err = trap_end(d);
+    XCloseDisplay(d);
+    return !err;
+}
+
+EXPORT unsigned GetWindowThreadProcessId(intptr_t hWnd, unsigned *lpdwProcessId)
+{
+    (void)hWnd;
+    if (lpdwProcessId) *lpdwProcessId = (unsigned)getpid();
+    return 1;
+}
+
+EXPORT int AttachThreadInput(unsigned idAttach, unsigned idAttachTo, int fAttach)
+{
+    (void)idAttach; (void)idAttachTo; (void)fAttach;
+    return 1;
+}
+
+/* ================================ user32.dll: colours, desktop ================================ */
+#define N_COLORS 31
+static int sys_colors[N_COLORS] = {   /* Windows defaults, COLORREF 0x00BBGGRR */
+    0xC8D0D4, 0xA56E3A, 0x6A240A, 0x808080, 0xC8D0D4, 0xFFFFFF, 0x000000, 0x000000, 0x000000, 0xFFFFFF,
+    0xC8D0D4, 0xC8D0D4, 0x808080, 0x6A240A, 0xFFFFFF, 0xC8D0D4, 0x808080, 0x808080, 0x000000, 0xC8D0D4,
+    0xFFFFFF, 0x404040, 0xC8D0D4, 0x000000, 0xE1FFFF, 0xB5B5B5, 0x800000, 0xF0CAA6, 0xC0C0C0, 0xFF3399,
+    0xF0F0F0 };
+static pthread_mutex_t colors_lock = PTHREAD_MUTEX_INITIALIZER;
+
+/* The table is kept on the root window (property _WIN32_SYSCOLORS) so that, as on Windows, every process of
+ * the display sees the same colours; COLOR_DESKTOP (1) also paints the root window. */
+static void load_colors(Display *d, Atom prop)
+{
+    Atom type; int format; unsigned long n = 0, left; unsigned char *data = NULL;
+    if (XGetWindowProperty(d, DefaultRootWindow(d), prop, 0, N_COLORS, False, XA_CARDINAL, &type, &format,
+                           &n, &left, &data) == Success && data && format == 32)
+        for (unsigned long i = 0; i < n && i < N_COLORS; i++) sys_colors[i] = (int)((long *)data)[i];
+    if (data) XFree(data);
+}
+
+static unsigned long rgb_pixel(Display *d, int colorref)
+{
+    int r = colorref & 0xFF, g = (colorref >> 8) & 0xFF, b = (colorref >> 16) & 0xFF;
+    Visual *v = DefaultVisual(d, DefaultScreen(d));
+    if (v->class == TrueColor) {
+        unsigned long m[3] = { v->red_mask, v->green_mask, v->blue_mask }, c[3] = { r, g, b }, pixel = 0;
+        for (int i = 0; i < 3; i++) {      /* scale 8 bits into each mask */
+            int shift = 0, bits = 0;
+            while (!((m[i] >> shift) & 1)) shift++;
+            while ((m[i] >> (shift + bits)) & 1) bits++;
+            pixel |= ((bits >= 8 ? c[i] << (bits - 8) : c[i] >> (8 - bits)) << shift) & m[i];
+        }
+        return pixel;
+    }
+    XColor xc = { 0, (unsigned short)(r * 257), (unsigned short)(g * 257), (unsigned short)(b * 257), DoRed | DoGreen | DoBlue, 0 };
+    return XAllocColor(d, DefaultColormap(d, DefaultScreen(d)), &xc) ? xc.pixel : BlackPixel(d, DefaultScreen(d));
+}
+
+EXPORT int SetSysColors(int cElements, const int *lpaElements, const int *lpaRgbValues)
+{
+    if (cElements < 0 || (cElements > 0 && (!lpaElements || !lpaRgbValues))) return 0;
+    Display *d = open_display();
+    if (!d) return 0;
+    Window root = DefaultRootWindow(d);
+    Atom prop = XInternAtom(d, "_WIN32_SYSCOLORS", False);
+    long values[N_COLORS];
+    pthread_mutex_lock(&colors_lock);
+    XGrabServer(d);                              /* read-modify-write of the shared table */
+    load_colors(d, prop);
+    for (int i = 0; i < cElements; i++) {
+        int e = lpaElements[i];
+        if (e < 0 || e >= N_COLORS) continue;
+        sys_colors[e] = lpaRgbValues[i] & 0xFFFFFF;
+        if (e == 1) { XSetWindowBackground(d, root, rgb_pixel(d, sys_colors[e])); XClearWindow(d, root); }
+    }
+    for (int i = 0; i < N_COLORS; i++) values[i] = sys_colors[i];
+    XChangeProperty(d, root, prop, XA_CARDINAL, 32, PropModeReplace, (unsigned char *)values, N_COLORS);
+    XUngrabServer(d);
+    pthread_mutex_unlock(&colors_lock);
+    XCloseDisplay(d);                            /* flushes */
+    return 1;
+}
+
+EXPORT int GetSysColor(int nIndex)
+{
+    if (nIndex < 0 || nIndex >= N_COLORS) return 0;
+    Display *d = open_display();
+    pthread_mutex_lock(&colors_lock);
+    if (d) { load_colors(d, XInternAtom(d, "_WIN32_SYSCOLORS", False)); XCloseDisplay(d); }
+    int c = sys_colors[nIndex];
+    pthread_mutex_unlock(&colors_lock);
+    return c;
+}
+
+EXPORT int SystemParametersInfo(int uAction, int uParam, const char *lpvParam, int fuWinIni)
+{
+    (void)uAction; (void)uParam; (void)lpvParam; (void)fuWinIni;
+    return 1;
+}
+
+/* ================================ device contexts (no drawing happens) ================================ */
+#define DUMMY_DC ((intptr_t)0x1DC)
+EXPORT intptr_t GetDC(intptr_t hWnd)                                 { (void)hWnd; return DUMMY_DC; }
+EXPORT intptr_t GetDCEx(intptr_t hWnd, intptr_t hrgnClip, int flags) { (void)hWnd; (void)hrgnClip; (void)flags; return DUMMY_DC; }
+EXPORT int      ReleaseDC(intptr_t hWnd, intptr_t hDC)               { (void)hWnd; (void)hDC; return 1; }
+EXPORT intptr_t CreateCompatibleDC(intptr_t hDC)                     { (void)hDC; return DUMMY_DC + 1; }
+EXPORT intptr_t SelectObject(intptr_t hDC, intptr_t hObject)         { (void)hDC; return hObject; }
+EXPORT int      DeleteObject(intptr_t hObject)                       { (void)hObject; return 1; }
+EXPORT int      DeleteDC(intptr_t hdc)                               { (void)hdc; return 1; }
+
+typedef struct { int x, y; } POINT;
+typedef struct { int cx, cy; } SIZE;
+typedef struct { unsigned char BlendOp, BlendFlags, SourceConstantAlpha, AlphaFormat; } BLENDFUNCTION;
+EXPORT int UpdateLayeredWindow(intptr_t hwnd, intptr_t hdcDst, POINT *pptDst, SIZE *psize, intptr_t hdcSrc,
+                               POINT *pptSrc, int crKey, BLENDFUNCTION *pblend, int dwFlags)
+{
+    (void)hwnd; (void)hdcDst; (void)pptDst; (void)psize; (void)hdcSrc; (void)pptSrc; (void)crKey; (void)pblend; (void)dwFlags;
+    return 1;
+}

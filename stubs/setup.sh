@@ -17,7 +17,7 @@ while read -r service; do
     dir="$(dirname "$service")"
     if [ "$(head -c 2 "$service")" = "MZ" ]; then
         mv -f "$service" "$dir/BriririxService.managed.exe"
-        cp -f "$(readlink -f "$(command -v mono)")" "$dir/BriririxService"
+        cmp -s "$(readlink -f "$(command -v mono)")" "$dir/BriririxService" || cp -f "$(readlink -f "$(command -v mono)")" "$dir/BriririxService"
         printf '#!/bin/sh\nexec "%s" "%s" "$@"\n' "$dir/BriririxService" "$dir/BriririxService.managed.exe" > "$service"
         chmod +x "$service"
     fi

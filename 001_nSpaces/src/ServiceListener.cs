@@ -71,9 +71,6 @@ namespace nSpaces
                             {
                                 _selected = sp;
                             }
-                            // Holds the name of the last space sent. A later "1003" reply is filed
-                            // under this name, so it only points at the right space if replies
-                            // arrive before the next registration is sent.
                             _space_name = sp.name;
                             WindowUtilities.sendRegistryHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(sp.HotKey));
                         }
@@ -183,10 +180,19 @@ namespace nSpaces
                     // "1003" stands for "Messaeg_Failure_Switcher_Internaterror"
                     case "1003":
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
-                        _space_hotkeys.Add(_space_name, hotkey);
-                        // All "1003" failures share one dictionary keyed by space name. A second
-                        // failure for the same space name, or a second "1003" before
-                        // showResetKeyForm clears the table, makes Add throw.
+                        // The replies come after all registrations are sent, so the space is the
+                        // one whose hotkey failed, not the last one sent.
+                        foreach (Space sp in _spaces)
+                        {
+                            if (sp.HotKey.Equals(hotkey))
+                            {
+                                _space_name = sp.name;
+                            }
+                        }
+                        // All "1003" failures share one dictionary keyed by space name; a space
+                        // that fails again replaces its entry. A second "1003" before
+                        // showResetKeyForm clears the table makes Add throw.
+                        _space_hotkeys[_space_name] = hotkey;
                         _failed_hotkeys_table.Add("1003", _space_hotkeys);
                         break;
                     case "check_app_key":

@@ -56,10 +56,7 @@ namespace Onyeyiri
         }
 
         /// <summary>The calling thread's desktop: the one SetCurrent gave it, else the process's.</summary>
-        public static Desktop GetCurrent()
-        {
-            return _threadDesktop ?? new Desktop(ProcessDesktopName, ProcessDisplay);
-        }
+        public static Desktop GetCurrent() { return _threadDesktop ?? new Desktop(ProcessDesktopName, ProcessDisplay); }
 
         public static bool Exists(string name)
         {
@@ -81,7 +78,7 @@ namespace Onyeyiri
             if (Exists(name)) return OpenDesktop(name);
             int width = 1024, height = 768;
             ScreenSize(GetCurrent()._display, ref width, ref height);
-            for (int n = 10, tries = 0; n < 1000 && tries < 5; n++)
+            for (int n = 20, tries = 0; n < 1000 && tries < 5; n++)
             {
                 if (File.Exists(SocketPath(n)) || File.Exists("/tmp/.X" + n + "-lock")) continue;
                 tries++;
@@ -93,7 +90,7 @@ namespace Onyeyiri
                 try { xvfb = Process.Start(psi); } catch (Exception) { return null; }
                 for (int i = 0; i < 100 && !xvfb.HasExited && !File.Exists(SocketPath(n)); i++) Thread.Sleep(100);
                 string display = ":" + n;
-                if (!xvfb.HasExited && IsAlive(display)) { WriteState(name, display); return new Desktop(name, display); }
+                if (!xvfb.HasExited && Answers(display)) { WriteState(name, display); return new Desktop(name, display); }
                 try { if (!xvfb.HasExited) xvfb.Kill(); } catch (Exception) { }
             }
             return null;
@@ -103,8 +100,7 @@ namespace Onyeyiri
         public static bool SetCurrent(Desktop d)
         {
             if (d == null || d._closed || ThreadOwnsWindows()) return false;
-            _threadDesktop = d;
-            return true;
+            _threadDesktop = d; return true;
         }
 
         /// <summary>Records name as the input desktop; opens it into d if d is null.</summary>
@@ -123,12 +119,19 @@ namespace Onyeyiri
         public Process CreateProcess(string path, string args)
         {
             string file = path.Replace('\\', '/');
-            bool exe = file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
+            // a managed .exe runs under mono; anything else (a script named .exe too) runs as it is
+            bool exe = file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && IsManaged(file);
             var psi = new ProcessStartInfo(exe ? "mono" : file, exe ? ("\"" + file + "\" " + args).TrimEnd() : args ?? "");
             psi.UseShellExecute = false;
             psi.EnvironmentVariables["DISPLAY"] = _display;
             psi.EnvironmentVariables[NameVariable] = _name;
             return Process.Start(psi);
+        }
+
+        static bool IsManaged(string file)
+        {
+            byte[] head = new byte[2];
+            using (FileStream f = File.OpenRead(file)) return f.Read(head, 0, 2) == 2 && head[0] == 'M' && head[1] == 'Z';
         }
 
         /// <summary>Starts this desktop's shell: $ONYEYIRI_SHELL, else explorer.exe beside Onyeyiri.dll.</summary>
@@ -143,18 +146,8 @@ namespace Onyeyiri
             return Prepare(shell);
         }
 
-        /// <summary>Starts shellPath on this desktop and waits (at most 5 s) until its display has a
-        /// system tray, so that a program started next can show its tray icon.</summary>
-        public Process Prepare(string shellPath)
-        {
-            Process p = CreateProcess(shellPath, "");
-            IntPtr d = XOpenDisplay(_display);
-            if (d == IntPtr.Zero) return p;
-            IntPtr tray = XInternAtom(d, "_NET_SYSTEM_TRAY_S" + XDefaultScreen(d), false);
-            for (int i = 0; i < 50 && !p.HasExited && XGetSelectionOwner(d, tray) == IntPtr.Zero; i++) Thread.Sleep(100);
-            XCloseDisplay(d);
-            return p;
-        }
+        /// <summary>Starts shellPath as this desktop's shell.</summary>
+        public Process Prepare(string shellPath) { return CreateProcess(shellPath, ""); }
 
         /// <summary>The top-level windows of this desktop's display that have a title.</summary>
         public WindowCollection GetWindows()
@@ -162,7 +155,7 @@ namespace Onyeyiri
             var list = new List<Window>();
             lock (XLock)
             {
-                IntPtr d = XOpenDisplay(_display);
+                IntPtr d = Open(_display);
                 if (d == IntPtr.Zero) return new WindowCollection(list);
                 // Windows may vanish while we walk: ignore X errors instead of Xlib's exit().
                 IntPtr old = XSetErrorHandler(Marshal.GetFunctionPointerForDelegate(IgnoreErrors));
@@ -228,20 +221,41 @@ namespace Onyeyiri
 
         static string SocketPath(int n) { return "/tmp/.X11-unix/X" + n; }
 
+        // A local display lives while its socket exists and the pid in its lock file runs; else ask it.
         static bool IsAlive(string display)
         {
-            int colon = display.LastIndexOf(':'), n;
-            string number = colon < 0 ? "" : display.Substring(colon + 1).Split('.')[0];
-            if (colon == 0 && int.TryParse(number, out n) && !File.Exists(SocketPath(n))) return false;
-            IntPtr d = XOpenDisplay(display);
-            if (d == IntPtr.Zero) return false;
-            XCloseDisplay(d);
-            return true;
+            int n;
+            if (display.StartsWith(":") && int.TryParse(display.Substring(1).Split('.')[0], out n))
+            {
+                if (!File.Exists(SocketPath(n))) return false;
+                string stat; // "pid (comm) state ...": an unreaped, killed Xvfb stays there as a zombie (Z)
+                try { stat = File.ReadAllText("/tmp/.X" + n + "-lock").Trim(); } catch (Exception) { return Answers(display); }
+                try { stat = File.ReadAllText("/proc/" + stat + "/stat"); } catch (Exception) { return false; }
+                return stat.Substring(stat.LastIndexOf(')') + 2, 1) != "Z";
+            }
+            return Answers(display);
+        }
+
+        static bool Answers(string display)
+        {
+            IntPtr d = Open(display);
+            return d != IntPtr.Zero && XCloseDisplay(d) >= 0;
+        }
+
+        // Xvfb now and then resets a connection when clients connect in quick succession: retry.
+        static IntPtr Open(string display)
+        {
+            for (int i = 0; ; i++)
+            {
+                IntPtr d = XOpenDisplay(display);
+                if (d != IntPtr.Zero || i == 4) return d;
+                Thread.Sleep(50);
+            }
         }
 
         static void ScreenSize(string display, ref int width, ref int height)
         {
-            IntPtr d = XOpenDisplay(display);
+            IntPtr d = Open(display);
             if (d == IntPtr.Zero) return;
             int s = XDefaultScreen(d);
             width = XDisplayWidth(d, s); height = XDisplayHeight(d, s);
@@ -256,8 +270,7 @@ namespace Onyeyiri
 
         static string ReadState(string name)
         {
-            if (name == null) return null;
-            try { return File.ReadAllText(StatePath(name)).Trim(); }
+            try { return name == null ? null : File.ReadAllText(StatePath(name)).Trim(); }
             catch (Exception) { return null; }
         }
 
@@ -269,9 +282,8 @@ namespace Onyeyiri
 
         public class Window
         {
-            readonly string _text;
-            internal Window(string text) { _text = text; }
-            public string Text { get { return _text; } }
+            internal Window(string text) { Text = text; }
+            public string Text { get; private set; }
         }
 
         public class WindowCollection : IEnumerable
@@ -295,7 +307,5 @@ namespace Onyeyiri
         [DllImport("libX11")] static extern int XFetchName(IntPtr d, IntPtr w, out IntPtr name);
         [DllImport("libX11")] static extern int XFree(IntPtr data);
         [DllImport("libX11")] static extern IntPtr XSetErrorHandler(IntPtr handler);
-        [DllImport("libX11")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
-        [DllImport("libX11")] static extern IntPtr XGetSelectionOwner(IntPtr d, IntPtr atom);
     }
 }

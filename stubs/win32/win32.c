@@ -308,7 +308,13 @@ static Window find_by_name(Display *d, Window w, const char *title)
     char *name = NULL;
     if (XFetchName(d, w, &name) && name) {
         int match = strcmp(name, title) == 0;
+        XTextProperty command;
         XFree(name);
+        /* a toolkit's client-leader window takes the program's name and has WM_COMMAND: no form */
+        if (match && XGetTextProperty(d, w, &command, XA_WM_COMMAND)) {
+            XFree(command.value);
+            match = 0;
+        }
         if (match) return w;
     }
     if (!XQueryTree(d, w, &root, &parent, &kids, &n)) return 0;
@@ -352,13 +358,18 @@ EXPORT intptr_t GetForegroundWindow(void)
     return (intptr_t)w;
 }
 
-EXPORT int SetForegroundWindow(intptr_t hWnd)
+/* A form calls SetForegroundWindow while it loads, before it is mapped: as on Windows it becomes the
+ * foreground window once shown, so a thread waits (up to 2 s) until it is viewable, then raises and focuses it. */
+static void *foreground_when_viewable(void *arg)
 {
-    Display *d = open_display();
-    if (!d) return 0;
-    Window w = (Window)hWnd, top = w, root, parent = 0, *kids = NULL;
+    Window w = (Window)(intptr_t)arg, top = w, root, parent = 0, *kids = NULL;
     unsigned n;
+    XWindowAttributes attr;
+    Display *d = open_display();
+    if (!d) return NULL;
     trap_begin(d);
+    for (int i = 0; i < 100 && XGetWindowAttributes(d, w, &attr) && attr.map_state != IsViewable; i++)
+        usleep(20000);
     while (XQueryTree(d, top, &root, &parent, &kids, &n) && parent && parent != root) {   /* raise the top level */
         if (kids) XFree(kids);
         kids = NULL;
@@ -366,10 +377,18 @@ EXPORT int SetForegroundWindow(intptr_t hWnd)
     }
     if (kids) XFree(kids);
     XRaiseWindow(d, top);
-    XSetInputFocus(d, (Window)hWnd, RevertToParent, CurrentTime);
-    int err = trap_end(d);
+    XSetInputFocus(d, w, RevertToParent, CurrentTime);
+    trap_end(d);
     XCloseDisplay(d);
-    return !err;
+    return NULL;
+}
+
+EXPORT int SetForegroundWindow(intptr_t hWnd)
+{
+    pthread_t t;
+    if (!hWnd || pthread_create(&t, NULL, foreground_when_viewable, (void *)hWnd)) return 0;
+    pthread_detach(t);
+    return 1;
 }
 
 EXPORT unsigned GetWindowThreadProcessId(intptr_t hWnd, unsigned *lpdwProcessId)

@@ -1,0 +1,132 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using BS_Hotkey_Hook_Service;
+using Microsoft.Win32;
+using nSpaces.Utilities;
+using Xunit;
+
+namespace nSpaces.Tests
+{
+    /// <summary>
+    /// The listener as the program runs it, with the real hotkey service that it starts.
+    /// </summary>
+    public class ServiceTests : IDisposable
+    {
+        private ServiceListener _listener;
+
+        public ServiceTests()
+        {
+            TestEnvironment.useFreshDataFolder();
+            Program.init();
+            // The listener starts the service beside the running program, here the test host: a
+            // launcher there runs the service built beside the tests.
+            string launcher = Path.Combine(Application.StartupPath, "BriririxService.exe");
+            string script = "#!/bin/sh\nexec '" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BriririxService.exe") + "' \"$@\"\n";
+            if (!File.Exists(launcher) || File.ReadAllText(launcher) != script)
+            {
+                File.WriteAllText(launcher, script);
+                System.Diagnostics.Process.Start("chmod", "+x '" + launcher + "'").WaitForExit();
+            }
+        }
+
+        public void Dispose()
+        {
+            TestEnvironment.closeForms();
+            WindowUtilities.killBsHotkeyService();
+        }
+
+        /// <summary>
+        /// Shows the listener, which starts the service, and waits until the service has
+        /// registered the switcher's hotkey.
+        /// </summary>
+        private void startListener()
+        {
+            _listener = new ServiceListener(Setting.getInstance(), Spaces.getInstance());
+            _listener.Show();
+            _listener.Activate();
+            Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, WindowUtilities.SERVICE_WINDOW_TITLE) != IntPtr.Zero));
+            Assert.True(TestEnvironment.waitFor(() => !isFree(Setting.getInstance().HotkeyOfSwitcher)));
+        }
+
+        /// <summary>
+        /// Whether the key can be registered, that is, whether the service does not hold it.
+        /// </summary>
+        private bool isFree(MyHotkey hotkey)
+        {
+            bool free = WinAPIUtilities.RegisterHotKey(_listener.Handle, 999, hotkey.Modifiers, (int)hotkey.Hotkey);
+            if (free)
+                WinAPIUtilities.UnregisterHotKey(_listener.Handle, 999);
+            return free;
+        }
+
+        [Fact]
+        public void ServiceRegistersTheHotkeysAndTheirPressesOpenTheSwitcherAndThePreview()
+        {
+            startListener();
+            TestEnvironment.xdotool("key super+s");
+            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<SpaceSwitcherForm>() != null));
+            TestEnvironment.closeForms();
+
+            TestEnvironment.xdotool("key ctrl+shift+Left");
+            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<PreviewSpaceForm>() != null));
+            Assert.Equal("Space 4", ((Space)TestEnvironment.field(TestEnvironment.openForm<PreviewSpaceForm>(), "_selectedSpace")).name);
+        }
+
+        [Fact]
+        public void CollidingSpaceHotkeyOpensTheResetFormAndSavingRegistersTheNewKey()
+        {
+            Space space = Spaces.getInstance().First(s => s.name == "Space 3");
+            space.HotKey = new MyHotkey(Keys.S, 8);
+            space.save();
+            startListener();
+
+            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<HotkeyRegisteredFailedForm>() != null));
+            HotkeyRegisteredFailedForm form = TestEnvironment.openForm<HotkeyRegisteredFailedForm>();
+            Assert.Contains(form.Controls.OfType<Label>(), l => l.Text.StartsWith("Space 3"));
+            form.Controls.OfType<TextBox>().Single().Name = "F9";
+            ((Button)TestEnvironment.field(form, "btnSave")).PerformClick();
+
+            MyHotkey newKey = new MyHotkey(Keys.F9, 8);
+            Assert.True(TestEnvironment.waitFor(() => !isFree(newKey)));
+            Program.init();
+            Assert.Equal(newKey, Spaces.getInstance().First(s => s.name == "Space 3").HotKey);
+        }
+
+        [Fact]
+        public void EnteringASpaceAppliesItsWallpaperColourLabelAndApps()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "nspaces_tests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string picture = Path.Combine(folder, "picture.png");
+            using (Bitmap bmp = new Bitmap(64, 48))
+                bmp.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            string marker = Path.Combine(folder, "started.txt");
+            string app = Path.Combine(folder, "marker-app.sh");
+            File.WriteAllText(app, "#!/bin/sh\necho started >> '" + marker + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x '" + app + "'").WaitForExit();
+
+            Space space = Spaces.getInstance().First.Value;
+            space.wallpaper = picture;
+            space.color = Color.FromArgb(255, 200, 30, 40).ToArgb();
+            space.tag.postion = (int)TagPostion.TopLeft;
+            MyApplication myApp = new MyApplication();
+            myApp.path = app;
+            space.apps.Add(myApp);
+            space.save();
+            startListener();
+
+            string bmpCopy = FileUtilities.getLocalDataPath() + "\\tmpwallpaper.bmp";
+            Assert.True(TestEnvironment.waitFor(() => File.Exists(marker) && File.Exists(bmpCopy)));
+            Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, "TagForm") != IntPtr.Zero));
+            Assert.Equal(ColorTranslator.ToWin32(Color.FromArgb(200, 30, 40)), WallpaperUtilities.getCurrentDesktopColor());
+            Assert.Equal(bmpCopy, WallpaperUtilities.getCurrentWallpaper());
+            Assert.Equal(picture, WallpaperUtilities.getConvertedWallpaper());
+            Thread.Sleep(500);
+            Assert.Single(File.ReadAllLines(marker));
+        }
+    }
+}

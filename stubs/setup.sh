@@ -7,19 +7,17 @@ ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 LIB="$ROOT/bin/libwin32.so"
 mkdir -p "$ROOT/bin"
 
-gcc -shared -fPIC -O2 -o "$LIB" "$ROOT/stubs/win32/win32.c" -lX11 -lpthread
+gcc -shared -fPIC -O2 -o "$LIB" "$ROOT/stubs/win32/win32.c" -lX11 -lpthread -ldl
 
 # Windows finds the hotkey service by its process name, BriririxService; under Mono every program is named
-# after the runtime's file. So bin/BriririxService.exe becomes a script that runs the service's assembly
-# (kept as BriririxService.managed.exe) through a copy of the runtime named BriririxService.
+# after the runtime. So bin/BriririxService.exe becomes a small native launcher (stubs/service/launcher.c)
+# that runs the service's assembly, kept as BriririxService.managed.exe.
 find "$ROOT/bin" "$ROOT/tests" -path '*/bin/*' -name BriririxService.exe 2>/dev/null |
 while read -r service; do
     dir="$(dirname "$service")"
     if [ "$(head -c 2 "$service")" = "MZ" ]; then
         mv -f "$service" "$dir/BriririxService.managed.exe"
-        cmp -s "$(readlink -f "$(command -v mono)")" "$dir/BriririxService" || cp -f "$(readlink -f "$(command -v mono)")" "$dir/BriririxService"
-        printf '#!/bin/sh\nexec "%s" "%s" "$@"\n' "$dir/BriririxService" "$dir/BriririxService.managed.exe" > "$service"
-        chmod +x "$service"
+        gcc -O2 -o "$service" -DMANAGED="\"$dir/BriririxService.managed.exe\"" "$ROOT/stubs/service/launcher.c"
     fi
 done
 

@@ -5,7 +5,7 @@ set -e
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 dotnet build "$ROOT/tests/nSpaces.Tests/nSpaces.Tests.csproj" -nologo -v q
 "$ROOT/stubs/setup.sh" > /dev/null
-export MONO_IOMAP=all ONYEYIRI_SHELL="$ROOT/stubs/shell.sh"
+export MONO_IOMAP=all ONYEYIRI_SHELL="$ROOT/stubs/shell.sh" LD_PRELOAD="$ROOT/bin/libwin32.so"
 if [ -z "$DISPLAY" ]; then
     n=20
     while [ -e /tmp/.X11-unix/X$n ]; do n=$((n + 1)); done

@@ -3,6 +3,8 @@
  * the three DLL names at it. It exports what nSpaces.Utilities.WinAPIUtilities declares, working on the
  * X display in $DISPLAY. Messages reach Mono's Windows Forms through its X11 driver: a ClientMessage of atom
  * _SWF_PostMessageAtom (l[0] hwnd, l[1] message, l[2] wParam, l[3] lParam) becomes a WndProc call. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <X11/Xlib.h>
 #include <X11/Xutil.h>
 #include <X11/Xatom.h>
@@ -503,3 +505,20 @@ EXPORT int UpdateLayeredWindow(intptr_t hwnd, intptr_t hdcDst, POINT *pptDst, SI
     (void)hwnd; (void)hdcDst; (void)pptDst; (void)psize; (void)hdcSrc; (void)pptSrc; (void)crKey; (void)pblend; (void)dwFlags;
     return 1;
 }
+
+/* ================================ Windows paths ================================
+ * libgdiplus opens image files itself, past Mono's MONO_IOMAP, so a path built with "\\" would name a file in
+ * the wrong folder. With this library in LD_PRELOAD (the start and test scripts), fopen turns "\\" into "/". */
+static FILE *fopen_mapped(const char *symbol, const char *path, const char *mode)
+{
+    FILE *(*real)(const char *, const char *) = (FILE *(*)(const char *, const char *))dlsym(RTLD_NEXT, symbol);
+    char *mapped = path && strchr(path, '\\') ? strdup(path) : NULL;
+    for (char *c = mapped; c && *c; c++)
+        if (*c == '\\') *c = '/';
+    FILE *f = real(mapped ? mapped : path, mode);
+    free(mapped);
+    return f;
+}
+
+EXPORT FILE *fopen(const char *path, const char *mode) { return fopen_mapped("fopen", path, mode); }
+EXPORT FILE *fopen64(const char *path, const char *mode) { return fopen_mapped("fopen64", path, mode); }

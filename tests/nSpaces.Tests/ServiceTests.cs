@@ -22,15 +22,12 @@ namespace nSpaces.Tests
         {
             TestEnvironment.useFreshDataFolder();
             Program.init();
-            // The listener starts the service beside the running program, here the test host: a
-            // launcher there runs the service built beside the tests.
+            // The listener starts the service beside the running program, here the test host: the
+            // service's launcher built beside the tests is copied there.
             string launcher = Path.Combine(Application.StartupPath, "BriririxService.exe");
-            string script = "#!/bin/sh\nexec '" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BriririxService.exe") + "' \"$@\"\n";
-            if (!File.Exists(launcher) || File.ReadAllText(launcher) != script)
-            {
-                File.WriteAllText(launcher, script);
-                System.Diagnostics.Process.Start("chmod", "+x '" + launcher + "'").WaitForExit();
-            }
+            string built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BriririxService.exe");
+            if (!File.Exists(launcher) || !File.ReadAllBytes(launcher).SequenceEqual(File.ReadAllBytes(built)))
+                File.Copy(built, launcher, true);
         }
 
         public void Dispose()
@@ -67,13 +64,13 @@ namespace nSpaces.Tests
         public void ServiceRegistersTheHotkeysAndTheirPressesOpenTheSwitcherAndThePreview()
         {
             startListener();
-            TestEnvironment.xdotool("key super+s");
-            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<SpaceSwitcherForm>() != null));
-            TestEnvironment.closeForms();
-
             TestEnvironment.xdotool("key ctrl+shift+Left");
             Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<PreviewSpaceForm>() != null));
             Assert.Equal("Space 4", ((Space)TestEnvironment.field(TestEnvironment.openForm<PreviewSpaceForm>(), "_selectedSpace")).name);
+            TestEnvironment.openForm<PreviewSpaceForm>().Close();
+
+            TestEnvironment.xdotool("key super+s");
+            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<SpaceSwitcherForm>() != null));
         }
 
         [Fact]
@@ -117,14 +114,15 @@ namespace nSpaces.Tests
             myApp.path = app;
             space.apps.Add(myApp);
             space.save();
+            using (RegistryKey desktop = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true))
+                desktop.SetValue("ConvertedWallpaper", "");
             startListener();
 
-            string bmpCopy = FileUtilities.getLocalDataPath() + "\\tmpwallpaper.bmp";
-            Assert.True(TestEnvironment.waitFor(() => File.Exists(marker) && File.Exists(bmpCopy)));
+            // The service keeps the BMP copy in its own data folder and names it in the registry.
+            Assert.True(TestEnvironment.waitFor(() => File.Exists(marker) && WallpaperUtilities.getConvertedWallpaper() == picture
+                && WallpaperUtilities.getCurrentWallpaper().EndsWith("\\Data\\tmpwallpaper.bmp") && File.Exists(WallpaperUtilities.getCurrentWallpaper())));
             Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, "TagForm") != IntPtr.Zero));
             Assert.Equal(ColorTranslator.ToWin32(Color.FromArgb(200, 30, 40)), WallpaperUtilities.getCurrentDesktopColor());
-            Assert.Equal(bmpCopy, WallpaperUtilities.getCurrentWallpaper());
-            Assert.Equal(picture, WallpaperUtilities.getConvertedWallpaper());
             Thread.Sleep(500);
             Assert.Single(File.ReadAllLines(marker));
         }

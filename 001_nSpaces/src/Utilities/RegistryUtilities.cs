@@ -6,9 +6,10 @@ namespace nSpaces.Utilities
     public class RegistryUtilities
     {
         /// <summary>
-        /// One shared key for the whole process: each open replaces it, so the methods act on
-        /// whichever key was opened last, and calls from several threads interfere.
+        /// One key for each thread: each open replaces it, so the methods act on whichever key the
+        /// thread opened last, and the wallpaper thread does not meet the colour's key.
         /// </summary>
+        [ThreadStatic]
         private static RegistryKey _key;
 
         private RegistryUtilities()

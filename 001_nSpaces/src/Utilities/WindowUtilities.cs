@@ -41,9 +41,9 @@ namespace nSpaces.Utilities
                     p.Kill();
                     p.WaitForExit(3000);
                 }
-                catch (InvalidOperationException)
+                catch (Exception)
                 {
-                    // it has exited already
+                    // it has exited already, or cannot be stopped
                 }
             }
         }

@@ -114,11 +114,13 @@ namespace nSpaces.Tests
             myApp.path = app;
             space.apps.Add(myApp);
             space.save();
+            // The service keeps the BMP copy in the data folder that the tray program makes at its start.
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "nspaces_briririx", "Data"));
             using (RegistryKey desktop = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true))
                 desktop.SetValue("ConvertedWallpaper", "");
             startListener();
 
-            // The service keeps the BMP copy in its own data folder and names it in the registry.
+            // The BMP copy is named in the registry.
             Assert.True(TestEnvironment.waitFor(() => File.Exists(marker) && WallpaperUtilities.getConvertedWallpaper() == picture
                 && WallpaperUtilities.getCurrentWallpaper().EndsWith("\\Data\\tmpwallpaper.bmp") && File.Exists(WallpaperUtilities.getCurrentWallpaper())));
             Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, "TagForm") != IntPtr.Zero));

@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace nSpaces.Tests
+{
+    /// <summary>
+    /// The tray program as the user starts it, in a home and temp folder of the test's own: a new
+    /// space gets a desktop of its own with the tray program and the service on it.
+    /// </summary>
+    public class SwitchingTests : IDisposable
+    {
+        private readonly string _home = Path.Combine(Path.GetTempPath(), "nspaces_home_" + Guid.NewGuid().ToString("N"));
+        private readonly string _tmp;
+        private readonly string _bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../bin/"));
+
+        public SwitchingTests()
+        {
+            _tmp = Path.Combine(_home, "tmp");
+            Directory.CreateDirectory(_tmp);
+            run("mono", "\"" + _bin + "RegistryKeys.exe\"", null).WaitForExit();
+        }
+
+        /// <summary>
+        /// Stops every process started with the test's temp folder: the programs, the services and
+        /// the new desktop's display and shell.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (string dir in Directory.GetDirectories("/proc"))
+            {
+                int pid;
+                try
+                {
+                    if (int.TryParse(Path.GetFileName(dir), out pid) && File.ReadAllText(dir + "/environ").Contains("TMPDIR=" + _tmp + "\0"))
+                        Process.GetProcessById(pid).Kill();
+                }
+                catch (Exception) { }
+            }
+        }
+
+        private Process run(string file, string args, string display)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo(file, args);
+            psi.UseShellExecute = false;
+            psi.EnvironmentVariables["HOME"] = _home;
+            psi.EnvironmentVariables["TMPDIR"] = _tmp;
+            if (display != null)
+                psi.EnvironmentVariables["DISPLAY"] = display;
+            return Process.Start(psi);
+        }
+
+        private bool hasWindow(string display, string title)
+        {
+            Process p = run("xdotool", "search --name \"^" + title + "$\"", display);
+            p.WaitForExit();
+            return p.ExitCode == 0;
+        }
+
+        private void press(string display, string keys)
+        {
+            run("xdotool", keys, display).WaitForExit();
+        }
+
+        /// <summary>
+        /// Presses the keys until the window shows: the service registers the hotkeys a moment
+        /// after it starts.
+        /// </summary>
+        private bool pressUntil(string display, string keys, string title)
+        {
+            return TestEnvironment.waitFor(() => { press(display, keys); Thread.Sleep(1000); return hasWindow(display, title); }, 30000);
+        }
+
+        /// <summary>
+        /// Holds Ctrl+Shift, presses the arrow for the preview, then lets go to switch to its space.
+        /// </summary>
+        private void switchWithPreview(string display, string arrow)
+        {
+            Assert.True(pressUntil(display, "keydown ctrl+shift+" + arrow + " keyup " + arrow, "PreviewSpaceForm"));
+            press(display, "keyup ctrl+shift");
+        }
+
+        [Fact]
+        public void SwitchingToANewSpaceAndBackLeavesTheHotkeysWorkingOnEach()
+        {
+            string display = Environment.GetEnvironmentVariable("DISPLAY");
+            run("mono", "\"" + _bin + "nSpaces.exe\"", display);
+            Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService"), 30000));
+
+            switchWithPreview(display, "Right");
+            string state = Path.Combine(_tmp, "onyeyiri-desktops", "Space 2");
+            Assert.True(TestEnvironment.waitFor(() => File.Exists(state), 30000));
+            string display2 = File.ReadAllText(state).Trim();
+            Assert.True(TestEnvironment.waitFor(() => hasWindow(display2, "HotkeyListener") && hasWindow(display2, "BriririxService"), 30000));
+            Assert.False(hasWindow(display, "BriririxService"));
+            Assert.True(pressUntil(display2, "key super+s", "Space Switcher"));
+            press(display2, "key Escape");
+
+            switchWithPreview(display2, "Left");
+            Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService") && !hasWindow(display2, "BriririxService"), 30000));
+            Assert.True(pressUntil(display, "key super+s", "Space Switcher"));
+        }
+    }
+}

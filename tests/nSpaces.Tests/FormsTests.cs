@@ -179,5 +179,41 @@ namespace nSpaces.Tests
             Assert.Equal(new MyHotkey(Keys.F8, 8), Setting.getInstance().HotkeyOfSwitcher);
             Assert.Equal(new MyHotkey(Keys.F9, 8), Spaces.getInstance().First(s => s.name == "Space 3").HotKey);
         }
+
+        [Fact]
+        public void ExitFromAnotherSpaceAsksWhereToGoAndFromDefaultEndsTheProgram()
+        {
+            bool asked = false;
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += (s, e) =>
+            {
+                Move2DesktopForm form = TestEnvironment.openForm<Move2DesktopForm>();
+                if (form != null)
+                {
+                    asked = true;
+                    click(form, "btnCancel");
+                }
+            };
+            try
+            {
+                Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", "Space 2");
+                timer.Start();
+                menuItem("Exit").PerformClick();
+                timer.Stop();
+                Assert.True(asked);
+                Assert.Null(TestEnvironment.openForm<Move2DesktopForm>());
+
+                Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", null);
+                menuItem("About").PerformClick();
+                menuItem("Exit").PerformClick();
+                // Application.Exit closes every form of the program.
+                Assert.True(TestEnvironment.waitFor(() => Application.OpenForms.Count == 0));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", null);
+            }
+        }
     }
 }

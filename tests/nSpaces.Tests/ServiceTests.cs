@@ -50,10 +50,12 @@ namespace nSpaces.Tests
         }
 
         /// <summary>
-        /// Whether the key can be registered, that is, whether the service does not hold it.
+        /// Whether the key can be registered, that is, whether the service does not hold it. The
+        /// probe holds the key for a moment, so it waits first for the service's registrations.
         /// </summary>
         private bool isFree(MyHotkey hotkey)
         {
+            TestEnvironment.waitFor(() => false, 1000);
             bool free = WinAPIUtilities.RegisterHotKey(_listener.Handle, 999, hotkey.Modifiers, (int)hotkey.Hotkey);
             if (free)
                 WinAPIUtilities.UnregisterHotKey(_listener.Handle, 999);

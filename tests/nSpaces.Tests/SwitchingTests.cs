@@ -83,11 +83,15 @@ namespace nSpaces.Tests
         }
 
         [Fact]
-        public void SwitchingToANewSpaceAndBackLeavesTheHotkeysWorkingOnEach()
+        public void SwitchingToANewSpaceAndBackByASpaceHotkeyLeavesTheHotkeysWorkingOnEach()
         {
             string display = Environment.GetEnvironmentVariable("DISPLAY");
             run("mono", "\"" + _bin + "nSpaces.exe\"", display);
             Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService"), 30000));
+            // Default's hotkey, Win+F9, as Space settings saves it; the tray program on the new
+            // space reads it.
+            string file = Path.Combine(_home, ".config", "nspaces_briririx", "Data", "Default.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<Hotkey>None</Hotkey>", "<Hotkey>F9</Hotkey>").Replace("<Modifiers>0</Modifiers>", "<Modifiers>8</Modifiers>"));
 
             switchWithPreview(display, "Right");
             string state = Path.Combine(_tmp, "onyeyiri-desktops", "Space 2");
@@ -98,7 +102,7 @@ namespace nSpaces.Tests
             Assert.True(pressUntil(display2, "key super+s", "Space Switcher"));
             press(display2, "key Escape");
 
-            switchWithPreview(display2, "Left");
+            press(display2, "key super+F9");
             Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService") && !hasWindow(display2, "BriririxService"), 30000));
             Assert.True(pressUntil(display, "key super+s", "Space Switcher"));
         }

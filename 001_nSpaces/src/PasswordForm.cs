@@ -50,6 +50,20 @@ namespace nSpaces
             _password = space.password;
         }
 
+        /// <summary>
+        /// Whether the space may be entered: it has no password, or the user gives it.
+        /// </summary>
+        public static bool isConfirmed(Space space)
+        {
+            if (space.password.Length == 0)
+                return true;
+            bool confirmed = false;
+            PasswordForm form = new PasswordForm(space);
+            form.PasswordConfirmed += delegate(object sender, EventArgs e) { confirmed = true; };
+            form.ShowDialog();
+            return confirmed;
+        }
+
         private void PasswordForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             if (this.Closed != null)

@@ -130,20 +130,9 @@ namespace nSpaces
                     break;
                 }
             }
-            if (space == null)
+            if (space == null || !PasswordForm.isConfirmed(space))
             {
                 return;
-            }
-            if (space.password.Length > 0)
-            {
-                bool confirmed = false;
-                PasswordForm pwdf = new PasswordForm(space);
-                pwdf.PasswordConfirmed += delegate(object sender, EventArgs e) { confirmed = true; };
-                pwdf.ShowDialog();
-                if (!confirmed)
-                {
-                    return;
-                }
             }
             SpaceUtilities.showDesktop(space);
         }

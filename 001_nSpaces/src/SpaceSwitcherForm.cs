@@ -308,16 +308,9 @@ namespace nSpaces
                     break;
                 }
             }
-            if (space.password.Length > 0)
+            if (!PasswordForm.isConfirmed(space))
             {
-                bool confirmed = false;
-                PasswordForm pwdf = new PasswordForm(space);
-                pwdf.PasswordConfirmed += delegate(object o, EventArgs args) { confirmed = true; };
-                pwdf.ShowDialog();
-                if (!confirmed)
-                {
-                    return;
-                }
+                return;
             }
             this.Close();
             SpaceUtilities.showDesktop(space);

@@ -215,5 +215,34 @@ namespace nSpaces.Tests
                 Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", null);
             }
         }
+
+        [Fact]
+        public void EnteringASpaceWithAPasswordFromTheMenuOrTheSwitcherAsksForItFirst()
+        {
+            Space space = Spaces.getInstance().First(s => s.name == "Space 3");
+            space.password = "pw";
+            int asked = 0;
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += (s, e) =>
+            {
+                PasswordForm form = TestEnvironment.openForm<PasswordForm>();
+                if (form != null)
+                {
+                    asked++;
+                    click(form, "btnCancel");
+                }
+            };
+            timer.Start();
+            ((ToolStripMenuItem)menuItem("Spaces")).DropDownItems["Space 3"].PerformClick();
+            SpaceSwitcherForm switcher = new SpaceSwitcherForm(Spaces.getInstance(), Setting.getInstance());
+            switcher.Show();
+            switcher.Controls.OfType<Button>().First(b => b.Name == "Space 3").PerformClick();
+            timer.Stop();
+
+            Assert.Equal(2, asked);
+            Assert.False(Onyeyiri.Desktop.Exists("Space 3"));
+            Assert.NotNull(TestEnvironment.openForm<SpaceSwitcherForm>());
+        }
     }
 }

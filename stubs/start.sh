@@ -7,4 +7,5 @@ dotnet build "$ROOT/002_BSHotkeyHookService/BriririxService.csproj" -nologo -v q
 FIRST_DISPLAY=10
 . "$ROOT/stubs/env.sh"
 [ -n "$STARTED_DISPLAY" ] && echo "The tray program runs on display $STARTED_DISPLAY (look: import -display $STARTED_DISPLAY -window root shot.png)"
-exec mono "$ROOT/bin/nSpaces.exe"
+[ -n "$STARTED_DISPLAY" ] && trap 'kill $SHELL_PID $XVFB 2>/dev/null' EXIT
+mono "$ROOT/bin/nSpaces.exe"

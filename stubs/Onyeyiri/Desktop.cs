@@ -147,7 +147,21 @@ namespace Onyeyiri
         }
 
         /// <summary>Starts shellPath as this desktop's shell.</summary>
-        public Process Prepare(string shellPath) { return CreateProcess(shellPath, ""); }
+        public Process Prepare(string shellPath)
+        {
+            Process shell = CreateProcess(shellPath, "");
+            // Windows' WaitForInputIdle on the shell waits until it is ready, Mono's does not: wait
+            // here until the shell's window manager (openbox, in stubs/shell.sh) runs, as forms get
+            // no Activated event without one.
+            for (int i = 0; i < 100 && !shell.HasExited && !HasWindowManager(); i++) Thread.Sleep(100);
+            return shell;
+        }
+
+        bool HasWindowManager()
+        {
+            foreach (Window w in GetWindows()) if (w.Text == "Openbox") return true;
+            return false;
+        }
 
         /// <summary>The top-level windows of this desktop's display that have a title.</summary>
         public WindowCollection GetWindows()

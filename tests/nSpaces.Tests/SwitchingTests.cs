@@ -59,6 +59,15 @@ namespace nSpaces.Tests
             return p.ExitCode == 0;
         }
 
+        /// <summary>
+        /// Looks every half second: Xvfb refuses connections that come too fast, and a program
+        /// starting then would fail to open its display.
+        /// </summary>
+        private static bool waitSlowly(Func<bool> condition)
+        {
+            return TestEnvironment.waitFor(() => { Thread.Sleep(500); return condition(); }, 30000);
+        }
+
         private void press(string display, string keys)
         {
             run("xdotool", keys, display).WaitForExit();
@@ -87,7 +96,7 @@ namespace nSpaces.Tests
         {
             string display = Environment.GetEnvironmentVariable("DISPLAY");
             run("mono", "\"" + _bin + "nSpaces.exe\"", display);
-            Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService"), 30000));
+            Assert.True(waitSlowly(() => hasWindow(display, "BriririxService")));
             // Default's hotkey, Win+F9, as Space settings saves it; the tray program on the new
             // space reads it.
             string file = Path.Combine(_home, ".config", "nspaces_briririx", "Data", "Default.xml");
@@ -95,15 +104,15 @@ namespace nSpaces.Tests
 
             switchWithPreview(display, "Right");
             string state = Path.Combine(_tmp, "onyeyiri-desktops", "Space 2");
-            Assert.True(TestEnvironment.waitFor(() => File.Exists(state), 30000));
+            Assert.True(waitSlowly(() => File.Exists(state)));
             string display2 = File.ReadAllText(state).Trim();
-            Assert.True(TestEnvironment.waitFor(() => hasWindow(display2, "HotkeyListener") && hasWindow(display2, "BriririxService"), 30000));
+            Assert.True(waitSlowly(() => hasWindow(display2, "HotkeyListener") && hasWindow(display2, "BriririxService")));
             Assert.False(hasWindow(display, "BriririxService"));
             Assert.True(pressUntil(display2, "key super+s", "Space Switcher"));
             press(display2, "key Escape");
 
             press(display2, "key super+F9");
-            Assert.True(TestEnvironment.waitFor(() => hasWindow(display, "BriririxService") && !hasWindow(display2, "BriririxService"), 30000));
+            Assert.True(waitSlowly(() => hasWindow(display, "BriririxService") && !hasWindow(display2, "BriririxService")));
             Assert.True(pressUntil(display, "key super+s", "Space Switcher"));
         }
     }

@@ -29,7 +29,7 @@ namespace nSpaces.Tests
                 Application.DoEvents();
                 if (condition())
                     return true;
-                Thread.Sleep(20);
+                Thread.Sleep(100);
             }
             return condition();
         }

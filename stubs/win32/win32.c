@@ -59,7 +59,10 @@ static Display *open_display(void)
 {
     static pthread_once_t once = PTHREAD_ONCE_INIT;
     pthread_once(&once, (void (*)(void))XInitThreads);
-    return XOpenDisplay(NULL);
+    Display *d = NULL;
+    for (int i = 0; i < 20 && !(d = XOpenDisplay(NULL)); i++)   /* Xvfb refuses connections that come too fast */
+        usleep(50000);
+    return d;
 }
 
 /* Mono gives a form two X windows: the top-level "whole" window (title, WM_PROTOCOLS) and its only child, the

@@ -39,6 +39,8 @@ namespace nSpaces.Tests
                 }
                 catch (Exception) { }
             }
+            Thread.Sleep(500);
+            try { Directory.Delete(_home, true); } catch (Exception) { }
         }
 
         private Process run(string file, string args, string display)

@@ -15,9 +15,18 @@ namespace nSpaces.Tests
     /// </summary>
     static class TestEnvironment
     {
+        private static string _folder;
+
+        /// <summary>
+        /// Gives the program a data folder of its own, in place of the previous test's.
+        /// </summary>
         public static void useFreshDataFolder()
         {
-            FileUtilities.setAppName("nspaces_tests_" + Guid.NewGuid().ToString("N"));
+            if (_folder != null && System.IO.Directory.Exists(_folder))
+                System.IO.Directory.Delete(_folder, true);
+            string name = "nspaces_tests_" + Guid.NewGuid().ToString("N");
+            _folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), name);
+            FileUtilities.setAppName(name);
             Program.AppIsLocked = false;
         }
 

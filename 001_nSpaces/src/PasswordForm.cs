@@ -13,7 +13,7 @@ namespace nSpaces
     public class PasswordForm : Form
     {
         public delegate void ClosedHandler();
-        public event ClosedHandler Closed;
+        public new event ClosedHandler Closed;
 
         public delegate void PasswordConfirmedHandler(object sender, EventArgs e);
         public event PasswordConfirmedHandler PasswordConfirmed;

@@ -1,7 +1,8 @@
 #!/bin/bash
-# setup.sh - the Linux set-up of the stand-ins for Windows: builds bin/libwin32.so (user32/gdi32/WmCpyDta),
-# maps those DLL names to it beside each nSpaces.exe/BriririxService.exe (Mono dllmap), and creates the registry
-# keys Windows has (Mono's registry starts empty). Run it from anywhere, after building the programs.
+# setup.sh - the Linux set-up of the stand-ins for Windows: builds bin/libwin32.so (user32/gdi32/WmCpyDta) and
+# the service's launcher, maps those DLL names to the library beside each nSpaces.exe and
+# BriririxService.managed.exe (Mono dllmap), and creates the registry keys Windows has (Mono's registry starts
+# empty). Run it from anywhere, after building the programs.
 set -e
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 LIB="$ROOT/bin/libwin32.so"

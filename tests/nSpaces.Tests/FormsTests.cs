@@ -39,6 +39,36 @@ namespace nSpaces.Tests
             ((Button)TestEnvironment.field(form, button)).PerformClick();
         }
 
+        /// <summary>
+        /// Runs the action, which opens modal forms of type T, clicking Cancel on each; returns
+        /// how many there were.
+        /// </summary>
+        private static int cancelEach<T>(Action action) where T : Form
+        {
+            int count = 0;
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += (s, e) =>
+            {
+                T form = TestEnvironment.openForm<T>();
+                if (form != null)
+                {
+                    count++;
+                    click(form, "btnCancel");
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+            return count;
+        }
+
         [Fact]
         public void TrayMenuListsTheOtherSpacesAndOpensEachWindow()
         {
@@ -95,7 +125,6 @@ namespace nSpaces.Tests
             Program._PreviewFormHotkey_OnHotkey(Setting.getInstance().HotkeyOfShowNextWin);
             Assert.Empty(Application.OpenForms);
 
-            TestEnvironment.field(_icon, "_nIcon");
             typeof(MyNotifyIcon).GetMethod("_nIcon_MouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(_icon, new object[] { null, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0) });
             PasswordForm form = TestEnvironment.openForm<PasswordForm>();
@@ -183,25 +212,10 @@ namespace nSpaces.Tests
         [Fact]
         public void ExitFromAnotherSpaceAsksWhereToGoAndFromDefaultEndsTheProgram()
         {
-            bool asked = false;
-            Timer timer = new Timer();
-            timer.Interval = 200;
-            timer.Tick += (s, e) =>
-            {
-                Move2DesktopForm form = TestEnvironment.openForm<Move2DesktopForm>();
-                if (form != null)
-                {
-                    asked = true;
-                    click(form, "btnCancel");
-                }
-            };
             try
             {
                 Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", "Space 2");
-                timer.Start();
-                menuItem("Exit").PerformClick();
-                timer.Stop();
-                Assert.True(asked);
+                Assert.True(cancelEach<Move2DesktopForm>(() => menuItem("Exit").PerformClick()) > 0);
                 Assert.Null(TestEnvironment.openForm<Move2DesktopForm>());
 
                 Environment.SetEnvironmentVariable("ONYEYIRI_DESKTOP", null);
@@ -221,24 +235,13 @@ namespace nSpaces.Tests
         {
             Space space = Spaces.getInstance().First(s => s.name == "Space 3");
             space.password = "pw";
-            int asked = 0;
-            Timer timer = new Timer();
-            timer.Interval = 200;
-            timer.Tick += (s, e) =>
+            int asked = cancelEach<PasswordForm>(() =>
             {
-                PasswordForm form = TestEnvironment.openForm<PasswordForm>();
-                if (form != null)
-                {
-                    asked++;
-                    click(form, "btnCancel");
-                }
-            };
-            timer.Start();
-            ((ToolStripMenuItem)menuItem("Spaces")).DropDownItems["Space 3"].PerformClick();
-            SpaceSwitcherForm switcher = new SpaceSwitcherForm(Spaces.getInstance(), Setting.getInstance());
-            switcher.Show();
-            switcher.Controls.OfType<Button>().First(b => b.Name == "Space 3").PerformClick();
-            timer.Stop();
+                ((ToolStripMenuItem)menuItem("Spaces")).DropDownItems["Space 3"].PerformClick();
+                SpaceSwitcherForm switcher = new SpaceSwitcherForm(Spaces.getInstance(), Setting.getInstance());
+                switcher.Show();
+                switcher.Controls.OfType<Button>().First(b => b.Name == "Space 3").PerformClick();
+            });
 
             Assert.Equal(2, asked);
             Assert.False(Onyeyiri.Desktop.Exists("Space 3"));

@@ -151,16 +151,22 @@ namespace Onyeyiri
         {
             Process shell = CreateProcess(shellPath, "");
             // Windows' WaitForInputIdle on the shell waits until it is ready, Mono's does not: wait
-            // here until the shell's window manager (openbox, in stubs/shell.sh) runs, as forms get
-            // no Activated event without one.
-            for (int i = 0; i < 100 && !shell.HasExited && !HasWindowManager(); i++) Thread.Sleep(100);
+            // here until the shell's window manager (openbox, in stubs/shell.sh) holds the display's
+            // WM_S0 selection, as forms get no Activated event without one. Its first start on a
+            // fresh machine may take a while.
+            for (int i = 0; i < 600 && !shell.HasExited && !HasWindowManager(); i++) Thread.Sleep(100);
             return shell;
         }
 
         bool HasWindowManager()
         {
-            foreach (Window w in GetWindows()) if (w.Text == "Openbox") return true;
-            return false;
+            lock (XLock)
+            {
+                IntPtr d = Open(_display);
+                if (d == IntPtr.Zero) return false;
+                try { return XGetSelectionOwner(d, XInternAtom(d, "WM_S0", false)) != IntPtr.Zero; }
+                finally { XCloseDisplay(d); }
+            }
         }
 
         /// <summary>The top-level windows of this desktop's display that have a title.</summary>
@@ -321,5 +327,7 @@ namespace Onyeyiri
         [DllImport("libX11")] static extern int XFetchName(IntPtr d, IntPtr w, out IntPtr name);
         [DllImport("libX11")] static extern int XFree(IntPtr data);
         [DllImport("libX11")] static extern IntPtr XSetErrorHandler(IntPtr handler);
+        [DllImport("libX11")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+        [DllImport("libX11")] static extern IntPtr XGetSelectionOwner(IntPtr d, IntPtr selection);
     }
 }

@@ -525,3 +525,41 @@ static FILE *fopen_mapped(const char *symbol, const char *path, const char *mode
 
 EXPORT FILE *fopen(const char *path, const char *mode) { return fopen_mapped("fopen", path, mode); }
 EXPORT FILE *fopen64(const char *path, const char *mode) { return fopen_mapped("fopen64", path, mode); }
+
+/* ================================ Links ================================
+ * On Windows the shell opens a link started with Process.Start (UseShellExecute) in the default browser. Mono
+ * 6.8 looks a link up as a program on PATH and fails. In LD_PRELOAD, this library lets that lookup find it and
+ * runs xdg-open with the link in place of the program. */
+static const char *link_in(const char *path)
+{
+    const char *s = path ? strstr(path, "://") : NULL;
+    if (!s) return NULL;
+    while (s > path && s[-1] != '/') s--;   /* Mono puts a folder of PATH in front */
+    return s;
+}
+
+EXPORT int access(const char *path, int mode)
+{
+    int (*real)(const char *, int) = (int (*)(const char *, int))dlsym(RTLD_NEXT, "access");
+    return link_in(path) ? 0 : real(path, mode);
+}
+
+EXPORT int stat(const char *path, struct stat *st)
+{
+    int (*real)(const char *, struct stat *) = (int (*)(const char *, struct stat *))dlsym(RTLD_NEXT, "stat");
+    if (!link_in(path)) return real(path, st);
+    memset(st, 0, sizeof *st);
+    st->st_mode = S_IFREG | 0755;
+    return 0;
+}
+
+EXPORT int execve(const char *path, char *const argv[], char *const envp[])
+{
+    int (*real)(const char *, char *const[], char *const[]) =
+        (int (*)(const char *, char *const[], char *const[]))dlsym(RTLD_NEXT, "execve");
+    const char *link = link_in(path);
+    if (!link) return real(path, argv, envp);
+    char *args[] = {"xdg-open", (char *)link, NULL};
+    unsetenv("LD_PRELOAD");                  /* the browser looks links up itself */
+    return execvp("xdg-open", args);
+}

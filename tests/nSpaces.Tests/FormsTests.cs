@@ -88,6 +88,32 @@ namespace nSpaces.Tests
         }
 
         [Fact]
+        public void HelpAndUpdateLinksOpenInTheBrowser()
+        {
+            // xdg-open, which the links are handed to, is one that notes them.
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nspaces_links_" + Guid.NewGuid().ToString("N"));
+            string opened = System.IO.Path.Combine(folder, "opened");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"" + opened + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + folder + "/xdg-open").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                menuItem("Help").PerformClick();
+                menuItem("Check for updates").PerformClick();
+                Assert.True(TestEnvironment.waitFor(() => System.IO.File.Exists(opened) && System.IO.File.ReadAllLines(opened).Length == 2));
+                Assert.Equal(new[] { "http://www.vendor-site.example/support.html", "http://www.vendor-site.example/update.php?app=nSpaces&version=1.0.0" },
+                    System.IO.File.ReadAllLines(opened).OrderBy(l => l));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void PasswordFormConfirmsOnlyTheRightPassword()
         {
             Space space = Spaces.getInstance().Last.Value;

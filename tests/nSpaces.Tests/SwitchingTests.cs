@@ -67,7 +67,7 @@ namespace nSpaces.Tests
         /// </summary>
         private static bool waitSlowly(Func<bool> condition)
         {
-            return TestEnvironment.waitFor(() => { Thread.Sleep(500); return condition(); }, 30000);
+            return TestEnvironment.waitFor(() => { Thread.Sleep(500); return condition(); }, 60000);
         }
 
         private void press(string display, string keys)

@@ -18,10 +18,10 @@ namespace BS_Hotkey_Hook_Service
     {
         private const int WM_COPYDATA = 0x004A;
         private const int WM_HOTKEY = 0x0312;
-        private const int SWITCHER_ID = 1, PREVIOUS_ID = 2, NEXT_ID = 3;
+        private const int SWITCHER_ID = 1, PREVIOUS_ID = 2, NEXT_ID = 3, FIRST_SPACE_ID = 100;
 
         private int _listener;
-        private int _nextSpaceId = 100;
+        private int _nextSpaceId = FIRST_SPACE_ID;
         private Dictionary<int, MyHotkey> _hotkeys = new Dictionary<int, MyHotkey>();
 
         public HotkeyService(int listener)
@@ -96,7 +96,7 @@ namespace BS_Hotkey_Hook_Service
                         MyHotkey hotkey = toHotkey(data);
                         foreach (int id in new List<int>(_hotkeys.Keys))
                         {
-                            if (id >= 100 && _hotkeys[id].Equals(hotkey))
+                            if (id >= FIRST_SPACE_ID && _hotkeys[id].Equals(hotkey))
                                 unregister(id);
                         }
                     }

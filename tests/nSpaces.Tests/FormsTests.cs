@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BS_Hotkey_Hook_Service;
@@ -91,10 +92,10 @@ namespace nSpaces.Tests
         public void HelpAndUpdateLinksOpenInTheBrowser()
         {
             // xdg-open, which the links are handed to, is one that notes them.
-            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "nspaces_links_" + Guid.NewGuid().ToString("N"));
-            string opened = System.IO.Path.Combine(folder, "opened");
-            System.IO.Directory.CreateDirectory(folder);
-            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"" + opened + "\"\n");
+            string folder = Path.Combine(Path.GetTempPath(), "nspaces_links_" + Guid.NewGuid().ToString("N"));
+            string opened = Path.Combine(folder, "opened");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"" + opened + "\"\n");
             System.Diagnostics.Process.Start("chmod", "+x " + folder + "/xdg-open").WaitForExit();
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
@@ -102,14 +103,14 @@ namespace nSpaces.Tests
             {
                 menuItem("Help").PerformClick();
                 menuItem("Check for updates").PerformClick();
-                Assert.True(TestEnvironment.waitFor(() => System.IO.File.Exists(opened) && System.IO.File.ReadAllLines(opened).Length == 2));
+                Assert.True(TestEnvironment.waitFor(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 2));
                 Assert.Equal(new[] { "http://www.vendor-site.example/support.html", "http://www.vendor-site.example/update.php?app=nSpaces&version=1.0.0" },
-                    System.IO.File.ReadAllLines(opened).OrderBy(l => l));
+                    File.ReadAllLines(opened).OrderBy(l => l));
             }
             finally
             {
                 Environment.SetEnvironmentVariable("PATH", path);
-                System.IO.Directory.Delete(folder, true);
+                Directory.Delete(folder, true);
             }
         }
 

@@ -38,7 +38,7 @@ namespace nSpaces
             _listener = new ServiceListener(_setting, _spaces);
             Application.Run(_listener);
             _notifyIcon.hide();
-            WindowUtilities.killBsHotkeyService();
+            WindowUtilities.sendExitMessage();
         }
 
         /// <summary>

@@ -93,6 +93,16 @@ namespace nSpaces.Tests
             press(display, "keyup ctrl+shift");
         }
 
+        /// <summary>
+        /// Right-clicks the tray icon at the bottom right of the display (stubs/shell.sh) and
+        /// clicks the menu's last item, Exit. A new space's display has the size of the first.
+        /// </summary>
+        private void exitFromTrayMenu(string display)
+        {
+            int width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width, height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
+            press(display, "mousemove " + (width - 12) + " " + (height - 12) + " click 3 sleep 1 mousemove " + (width - 112) + " " + (height - 26) + " click 1");
+        }
+
         [Fact]
         public void SwitchingToANewSpaceAndBackByASpaceHotkeyLeavesTheHotkeysWorkingOnEach()
         {
@@ -116,6 +126,33 @@ namespace nSpaces.Tests
             press(display2, "key super+F9");
             Assert.True(waitSlowly(() => hasWindow(display, "BriririxService") && !hasWindow(display2, "BriririxService")));
             Assert.True(pressUntil(display, "key super+s", "Space Switcher"));
+        }
+
+        [Fact]
+        public void PreviewPressedTwiceSwitchesTwoOnAndExitFromThereLeavesDefaultWithItsService()
+        {
+            string display = Environment.GetEnvironmentVariable("DISPLAY");
+            Process program = run("mono", "\"" + _bin + "nSpaces.exe\"", display);
+            Assert.True(waitSlowly(() => hasWindow(display, "BriririxService")));
+            // Right twice before the keys are let go: the preview goes on to Space 3.
+            Assert.True(pressUntil(display, "keydown ctrl+shift+Right keyup Right", "PreviewSpaceForm"));
+            press(display, "key Right keyup ctrl+shift");
+            string state = Path.Combine(_tmp, "onyeyiri-desktops", "Space 3");
+            Assert.True(waitSlowly(() => File.Exists(state)));
+            string display3 = File.ReadAllText(state).Trim();
+            Assert.True(waitSlowly(() => hasWindow(display3, "HotkeyListener") && hasWindow(display3, "BriririxService")));
+
+            // Exit from Space 3 asks where to go; Default is picked.
+            exitFromTrayMenu(display3);
+            Assert.True(waitSlowly(() => hasWindow(display3, "Exit")));
+            press(display3, "key Return");
+            Assert.True(waitSlowly(() => !hasWindow(display3, "HotkeyListener") && hasWindow(display, "BriririxService")));
+            Assert.True(pressUntil(display, "key super+s", "Space Switcher"));
+            press(display, "key Escape");
+
+            exitFromTrayMenu(display);
+            Assert.True(program.WaitForExit(15000));
+            Assert.True(waitSlowly(() => !hasWindow(display, "BriririxService")));
         }
     }
 }

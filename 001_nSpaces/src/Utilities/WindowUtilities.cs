@@ -106,6 +106,14 @@ namespace nSpaces.Utilities
         {
             sendMessage(WMCopyDataUtilities.LAUNCH_APPLICATION, appXml);
         }
+
+        /// <summary>
+        /// Ends the service of this desktop only; the services of other desktops keep running.
+        /// </summary>
+        public static void sendExitMessage()
+        {
+            sendMessage(WMCopyDataUtilities.APP_EXIT, string.Empty);
+        }
         #endregion
 
         #region Hotkey boxes
@@ -179,15 +187,18 @@ namespace nSpaces.Utilities
         /// Puts one button per space in a grid of layout.Cols columns inside the container, in
         /// place of the buttons of an earlier call: Name is the space's name, Text its 1-based
         /// number; the label is drawn at labelLeft. Sets layout.Width and Height to the grid's
-        /// size.
+        /// size. When a removed button held the focus, the first new one takes it: under Mono a
+        /// form whose focused control is gone gets no more key events.
         /// </summary>
         public static void setSpaceLayout(SpaceLayout layout, Control container, SpaceLayout.KeyUpEventHandler keyUp,
             SpaceLayout.ClickEventHandler click, SpaceLayout.DragDropEventHandler dragDrop, int labelLeft, int tabIndex, bool allowDrop)
         {
+            bool hadFocus = false;
             for (int i = container.Controls.Count - 1; i >= 0; i--)
             {
                 if (container.Controls[i].Tag is SpaceLayout)
                 {
+                    hadFocus |= container.Controls[i].Focused;
                     container.Controls[i].Dispose();
                 }
             }
@@ -235,6 +246,10 @@ namespace nSpaces.Utilities
                 box.Click += new EventHandler(click);
                 box.DragDrop += new DragEventHandler(dragDrop);
                 container.Controls.Add(box);
+                if (hadFocus && i == 0)
+                {
+                    box.Focus();
+                }
             }
             layout.Width = gap + cols * (layout.ThumbnailWidth + gap);
             layout.Height = layout.ThumbnailTop + rows * (layout.ThumbnailHeight + gap);

@@ -6,7 +6,7 @@ export MONO_IOMAP=all ONYEYIRI_SHELL="$ROOT/stubs/shell.sh" LD_PRELOAD="$ROOT/bi
 if [ -z "$DISPLAY" ]; then
     n=$FIRST_DISPLAY
     while [ -e /tmp/.X11-unix/X$n ] || [ -e /tmp/.X$n-lock ]; do n=$((n + 1)); done
-    Xvfb :$n -screen 0 1280x800x24 > /dev/null 2>&1 &
+    Xvfb :$n -noreset -screen 0 1280x800x24 > /dev/null 2>&1 &
     XVFB=$!
     export DISPLAY=:$n
     while [ ! -e /tmp/.X11-unix/X$n ]; do sleep 0.2; done

@@ -82,9 +82,10 @@ namespace Onyeyiri
             {
                 if (File.Exists(SocketPath(n)) || File.Exists("/tmp/.X" + n + "-lock")) continue;
                 tries++;
-                // setsid: the display outlives this process and its terminal's signals.
+                // setsid: the display outlives this process and its terminal's signals. -noreset: else
+                // Xvfb resets whenever its last client leaves, refusing connections meanwhile.
                 var psi = new ProcessStartInfo("/bin/sh", string.Format(
-                    "-c 'exec setsid Xvfb :{0} -screen 0 {1}x{2}x24 </dev/null >/dev/null 2>&1'", n, width, height));
+                    "-c 'exec setsid Xvfb :{0} -noreset -screen 0 {1}x{2}x24 </dev/null >/dev/null 2>&1'", n, width, height));
                 psi.UseShellExecute = false;
                 Process xvfb;
                 try { xvfb = Process.Start(psi); } catch (Exception) { return null; }
@@ -162,7 +163,7 @@ namespace Onyeyiri
         {
             lock (XLock)
             {
-                IntPtr d = Open(_display);
+                IntPtr d = XOpenDisplay(_display);
                 if (d == IntPtr.Zero) return false;
                 try { return XGetSelectionOwner(d, XInternAtom(d, "WM_S0", false)) != IntPtr.Zero; }
                 finally { XCloseDisplay(d); }
@@ -175,7 +176,7 @@ namespace Onyeyiri
             var list = new List<Window>();
             lock (XLock)
             {
-                IntPtr d = Open(_display);
+                IntPtr d = XOpenDisplay(_display);
                 if (d == IntPtr.Zero) return new WindowCollection(list);
                 // Windows may vanish while we walk: ignore X errors instead of Xlib's exit().
                 IntPtr old = XSetErrorHandler(Marshal.GetFunctionPointerForDelegate(IgnoreErrors));
@@ -258,24 +259,13 @@ namespace Onyeyiri
 
         static bool Answers(string display)
         {
-            IntPtr d = Open(display);
+            IntPtr d = XOpenDisplay(display);
             return d != IntPtr.Zero && XCloseDisplay(d) >= 0;
-        }
-
-        // Xvfb now and then resets a connection when clients connect in quick succession: retry.
-        static IntPtr Open(string display)
-        {
-            for (int i = 0; ; i++)
-            {
-                IntPtr d = XOpenDisplay(display);
-                if (d != IntPtr.Zero || i == 4) return d;
-                Thread.Sleep(50);
-            }
         }
 
         static void ScreenSize(string display, ref int width, ref int height)
         {
-            IntPtr d = Open(display);
+            IntPtr d = XOpenDisplay(display);
             if (d == IntPtr.Zero) return;
             int s = XDefaultScreen(d);
             width = XDisplayWidth(d, s); height = XDisplayHeight(d, s);

@@ -59,10 +59,7 @@ static Display *open_display(void)
 {
     static pthread_once_t once = PTHREAD_ONCE_INIT;
     pthread_once(&once, (void (*)(void))XInitThreads);
-    Display *d = NULL;
-    for (int i = 0; i < 20 && !(d = XOpenDisplay(NULL)); i++)   /* Xvfb refuses connections that come too fast */
-        usleep(50000);
-    return d;
+    return XOpenDisplay(NULL);
 }
 
 /* Mono gives a form two X windows: the top-level "whole" window (title, WM_PROTOCOLS) and its only child, the

@@ -62,8 +62,8 @@ namespace nSpaces.Tests
         }
 
         /// <summary>
-        /// Looks every half second: Xvfb refuses connections that come too fast, and a program
-        /// starting then would fail to open its display.
+        /// Looks every half second for up to a minute: a new space's display, shell and programs
+        /// take a while to come up.
         /// </summary>
         private static bool waitSlowly(Func<bool> condition)
         {

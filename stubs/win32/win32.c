@@ -26,6 +26,7 @@
 #define MAX_TAG     256
 #define MAX_DATA    65536
 #define SPOOL       "/tmp/wmcpydta-spool"
+#define SPI_SETDESKWALLPAPER 20
 
 /* ---- X error trapping: swap in a handler that records errors of one display, pass others on ---- */
 static pthread_mutex_t trap_lock = PTHREAD_MUTEX_INITIALIZER;
@@ -444,6 +445,94 @@ static unsigned long rgb_pixel(Display *d, int colorref)
     return XAllocColor(d, DefaultColormap(d, DefaultScreen(d)), &xc) ? xc.pixel : BlackPixel(d, DefaultScreen(d));
 }
 
+static FILE *fopen_mapped(const char *symbol, const char *path, const char *mode);
+
+/* The registry value HKCU\Control Panel\Desktop\name as a number, from the file Mono keeps it in; -1 without it. */
+static int desktop_setting(const char *name)
+{
+    char path[1024], text[16384], key[128], *at;
+    const char *home = getenv("HOME");
+    snprintf(path, sizeof path, "%s/.mono/registry/CurrentUser/control panel/desktop/values.xml", home ? home : "");
+    FILE *f = fopen_mapped("fopen", path, "r");
+    if (!f) return -1;
+    size_t n = fread(text, 1, sizeof text - 1, f);
+    fclose(f);
+    text[n] = 0;
+    snprintf(key, sizeof key, "name=\"%s\"", name);
+    if (!(at = strstr(text, key)) || !(at = strchr(at, '>')) || at[-1] == '/') return -1;
+    return atoi(at + 1);
+}
+
+/* An uncompressed BMP of 24 or 32 bits a pixel, as the program writes it, scaled to width x height (0: its own
+ * size) by nearest pixel; NULL if the file is no such BMP. */
+static XImage *load_bmp(Display *d, const char *path, int width, int height)
+{
+    FILE *f = fopen_mapped("fopen", path, "rb");
+    if (!f) return NULL;
+    unsigned char head[54], *pixels = NULL;
+    XImage *img = NULL;
+    if (fread(head, 1, sizeof head, f) != sizeof head || head[0] != 'B' || head[1] != 'M') goto out;
+    #define LE32(p) ((int32_t)((p)[0] | (p)[1] << 8 | (p)[2] << 16 | (uint32_t)(p)[3] << 24))
+    int offset = LE32(head + 10), w = LE32(head + 18), h = LE32(head + 22), bpp = head[28] | head[29] << 8;
+    int compression = LE32(head + 30), rows = h < 0 ? -h : h;
+    size_t stride = ((size_t)w * bpp + 31) / 32 * 4;
+    if (w <= 0 || rows == 0 || (bpp != 24 && bpp != 32) || (compression != 0 && compression != 3)) goto out;
+    if (!(pixels = malloc(stride * rows)) || fseek(f, offset, SEEK_SET) || fread(pixels, stride, rows, f) != (size_t)rows) goto out;
+    if (!width) { width = w; height = rows; }
+    int s = DefaultScreen(d);
+    char *data = malloc((size_t)width * height * 4);
+    img = data ? XCreateImage(d, DefaultVisual(d, s), DefaultDepth(d, s), ZPixmap, 0, data, width, height, 32, 0) : NULL;
+    if (!img) { free(data); goto out; }
+    for (int y = 0; y < height; y++) {
+        int sy = (int)((long)y * rows / height);
+        unsigned char *row = pixels + stride * (h > 0 ? rows - 1 - sy : sy);   /* a positive height: bottom row first */
+        for (int x = 0; x < width; x++) {
+            unsigned char *p = row + (size_t)((long)x * w / width) * (bpp / 8);   /* blue, green, red */
+            XPutPixel(img, x, y, rgb_pixel(d, p[0] << 16 | p[1] << 8 | p[2]));
+        }
+    }
+out:
+    free(pixels);
+    fclose(f);
+    return img;
+}
+
+/* Paints the root window as the Windows desktop looks: the desktop colour, with the wallpaper (if any) over it,
+ * stretched (WallpaperStyle 2), tiled (TileWallpaper 1) or centred. Returns 0 if the wallpaper can't be read.
+ * Call with colors_lock held and sys_colors loaded. */
+static int paint_desktop(Display *d)
+{
+    int s = DefaultScreen(d), sw = DisplayWidth(d, s), sh = DisplayHeight(d, s), style = desktop_setting("WallpaperStyle");
+    Window root = RootWindow(d, s);
+    Atom type; int format; unsigned long n = 0, left; unsigned char *path = NULL;
+    XGetWindowProperty(d, root, XInternAtom(d, "_WIN32_WALLPAPER", False), 0, 1024, False, XA_STRING, &type, &format,
+                       &n, &left, &path);
+    XImage *img = path && *path ? load_bmp(d, (char *)path, style == 2 ? sw : 0, style == 2 ? sh : 0) : NULL;
+    int ok = !(path && *path) || img;
+    if (path) XFree(path);
+    if (!img) {
+        XSetWindowBackground(d, root, rgb_pixel(d, sys_colors[1]));
+        XClearWindow(d, root);
+        return ok;
+    }
+    Pixmap pm = XCreatePixmap(d, root, sw, sh, DefaultDepth(d, s));
+    GC gc = XCreateGC(d, pm, 0, NULL);
+    XSetForeground(d, gc, rgb_pixel(d, sys_colors[1]));
+    XFillRectangle(d, pm, gc, 0, 0, sw, sh);
+    if (style != 2 && desktop_setting("TileWallpaper") == 1)
+        for (int y = 0; y < sh; y += img->height)
+            for (int x = 0; x < sw; x += img->width)
+                XPutImage(d, pm, gc, img, 0, 0, x, y, img->width, img->height);
+    else
+        XPutImage(d, pm, gc, img, 0, 0, (sw - img->width) / 2, (sh - img->height) / 2, img->width, img->height);
+    XSetWindowBackgroundPixmap(d, root, pm);   /* the root keeps the picture after the pixmap is freed */
+    XClearWindow(d, root);
+    XFreeGC(d, gc);
+    XFreePixmap(d, pm);
+    XDestroyImage(img);
+    return 1;
+}
+
 EXPORT int SetSysColors(int cElements, const int *lpaElements, const int *lpaRgbValues)
 {
     if (cElements < 0 || (cElements > 0 && (!lpaElements || !lpaRgbValues))) return 0;
@@ -455,14 +544,16 @@ EXPORT int SetSysColors(int cElements, const int *lpaElements, const int *lpaRgb
     pthread_mutex_lock(&colors_lock);
     XGrabServer(d);                              /* read-modify-write of the shared table */
     load_colors(d, prop);
+    int desktop = 0;
     for (int i = 0; i < cElements; i++) {
         int e = lpaElements[i];
         if (e < 0 || e >= N_COLORS) continue;
         sys_colors[e] = lpaRgbValues[i] & 0xFFFFFF;
-        if (e == 1) { XSetWindowBackground(d, root, rgb_pixel(d, sys_colors[e])); XClearWindow(d, root); }
+        desktop |= e == 1;
     }
     for (int i = 0; i < N_COLORS; i++) values[i] = sys_colors[i];
     XChangeProperty(d, root, prop, XA_CARDINAL, 32, PropModeReplace, (unsigned char *)values, N_COLORS);
+    if (desktop) paint_desktop(d);
     XUngrabServer(d);
     pthread_mutex_unlock(&colors_lock);
     XCloseDisplay(d);                            /* flushes */
@@ -480,10 +571,25 @@ EXPORT int GetSysColor(int nIndex)
     return c;
 }
 
+/* SPI_SETDESKWALLPAPER: the BMP's path is kept on the root window (property _WIN32_WALLPAPER, "" for none) and the
+ * desktop painted again; other actions change nothing. */
 EXPORT int SystemParametersInfo(int uAction, int uParam, const char *lpvParam, int fuWinIni)
 {
-    (void)uAction; (void)uParam; (void)lpvParam; (void)fuWinIni;
-    return 1;
+    (void)uParam; (void)fuWinIni;
+    if (uAction != SPI_SETDESKWALLPAPER) return 1;
+    if (!lpvParam) lpvParam = "";
+    Display *d = open_display();
+    if (!d) return 0;
+    pthread_mutex_lock(&colors_lock);
+    XGrabServer(d);
+    load_colors(d, XInternAtom(d, "_WIN32_SYSCOLORS", False));
+    XChangeProperty(d, DefaultRootWindow(d), XInternAtom(d, "_WIN32_WALLPAPER", False), XA_STRING, 8, PropModeReplace,
+                    (const unsigned char *)lpvParam, (int)strlen(lpvParam));
+    int ok = paint_desktop(d);
+    XUngrabServer(d);
+    pthread_mutex_unlock(&colors_lock);
+    XCloseDisplay(d);
+    return ok;
 }
 
 /* ================================ device contexts (no drawing happens) ================================ */

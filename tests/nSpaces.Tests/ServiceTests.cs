@@ -62,6 +62,16 @@ namespace nSpaces.Tests
             return free;
         }
 
+        private static int screenPixel(int x, int y)
+        {
+            using (Bitmap b = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                    g.CopyFromScreen(x, y, 0, 0, new Size(1, 1));
+                return b.GetPixel(0, 0).ToArgb();
+            }
+        }
+
         [Fact]
         public void ServiceRegistersTheHotkeysAndTheirPressesOpenTheSwitcherAndThePreview()
         {
@@ -102,7 +112,11 @@ namespace nSpaces.Tests
             Directory.CreateDirectory(folder);
             string picture = Path.Combine(folder, "picture.png");
             using (Bitmap bmp = new Bitmap(64, 48))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                    g.Clear(Color.FromArgb(0, 160, 0));
                 bmp.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            }
             string marker = Path.Combine(folder, "started.txt");
             string app = Path.Combine(folder, "marker-app.sh");
             File.WriteAllText(app, "#!/bin/sh\necho started >> '" + marker + "'\n");
@@ -127,6 +141,8 @@ namespace nSpaces.Tests
                 && WallpaperUtilities.getCurrentWallpaper().EndsWith("\\Data\\tmpwallpaper.bmp") && File.Exists(WallpaperUtilities.getCurrentWallpaper())));
             Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, "TagForm") != IntPtr.Zero));
             Assert.Equal(ColorTranslator.ToWin32(Color.FromArgb(200, 30, 40)), WallpaperUtilities.getCurrentDesktopColor());
+            // The picture is stretched over the whole screen, the colour under it.
+            Assert.True(TestEnvironment.waitFor(() => screenPixel(20, Screen.PrimaryScreen.Bounds.Height / 2) == Color.FromArgb(0, 160, 0).ToArgb()));
             Thread.Sleep(500);
             Assert.Single(File.ReadAllLines(marker));
         }

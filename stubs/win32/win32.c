@@ -592,15 +592,39 @@ EXPORT int SystemParametersInfo(int uAction, int uParam, const char *lpvParam, i
     return ok;
 }
 
-/* ================================ device contexts (no drawing happens) ================================ */
+/* ================================ device contexts and layered windows ================================
+ * Under Mono, Bitmap.GetHbitmap gives a libgdiplus bitmap: the memory DC only remembers the one selected into it,
+ * and its pixels are read with libgdiplus's own functions (already loaded in the process). */
 #define DUMMY_DC ((intptr_t)0x1DC)
+static intptr_t selected_object;
 EXPORT intptr_t GetDC(intptr_t hWnd)                                 { (void)hWnd; return DUMMY_DC; }
 EXPORT intptr_t GetDCEx(intptr_t hWnd, intptr_t hrgnClip, int flags) { (void)hWnd; (void)hrgnClip; (void)flags; return DUMMY_DC; }
 EXPORT int      ReleaseDC(intptr_t hWnd, intptr_t hDC)               { (void)hWnd; (void)hDC; return 1; }
 EXPORT intptr_t CreateCompatibleDC(intptr_t hDC)                     { (void)hDC; return DUMMY_DC + 1; }
-EXPORT intptr_t SelectObject(intptr_t hDC, intptr_t hObject)         { (void)hDC; return hObject; }
-EXPORT int      DeleteObject(intptr_t hObject)                       { (void)hObject; return 1; }
 EXPORT int      DeleteDC(intptr_t hdc)                               { (void)hdc; return 1; }
+
+EXPORT intptr_t SelectObject(intptr_t hDC, intptr_t hObject)
+{
+    (void)hDC;
+    intptr_t old = selected_object;
+    selected_object = hObject;
+    return old;
+}
+
+EXPORT int DeleteObject(intptr_t hObject)
+{
+    int (*dispose)(intptr_t) = (int (*)(intptr_t))dlsym(RTLD_DEFAULT, "GdipDisposeImage");
+    return hObject && dispose && dispose(hObject) == 0;
+}
+
+static int channel(unsigned long pixel, unsigned long mask)   /* one colour of a TrueColor pixel, as 8 bits */
+{
+    int shift = 0, bits = 0;
+    while (!((mask >> shift) & 1)) shift++;
+    while ((mask >> (shift + bits)) & 1) bits++;
+    unsigned long v = (pixel & mask) >> shift;
+    return (int)(bits >= 8 ? v >> (bits - 8) : v * 255 / ((1UL << bits) - 1));
+}
 
 typedef struct { int x, y; } POINT;
 typedef struct { int cx, cy; } SIZE;
@@ -608,8 +632,44 @@ typedef struct { unsigned char BlendOp, BlendFlags, SourceConstantAlpha, AlphaFo
 EXPORT int UpdateLayeredWindow(intptr_t hwnd, intptr_t hdcDst, POINT *pptDst, SIZE *psize, intptr_t hdcSrc,
                                POINT *pptSrc, int crKey, BLENDFUNCTION *pblend, int dwFlags)
 {
-    (void)hwnd; (void)hdcDst; (void)pptDst; (void)psize; (void)hdcSrc; (void)pptSrc; (void)crKey; (void)pblend; (void)dwFlags;
-    return 1;
+    (void)hdcDst; (void)hdcSrc; (void)crKey;
+    static Display *d;                           /* kept open: the child window lives as long as the form */
+    int (*get_pixel)(intptr_t, int, int, uint32_t *) =
+        (int (*)(intptr_t, int, int, uint32_t *))dlsym(RTLD_DEFAULT, "GdipBitmapGetPixel");
+    if (!d) d = open_display();
+    if (!d || !get_pixel || !hwnd || !pptDst || !psize || !selected_object) return 0;
+    int s = DefaultScreen(d), sx = pptSrc ? pptSrc->x : 0, sy = pptSrc ? pptSrc->y : 0;
+    int constant = (dwFlags & 2) && pblend ? pblend->SourceConstantAlpha : 255;
+    int x0 = pptDst->x < 0 ? 0 : pptDst->x, y0 = pptDst->y < 0 ? 0 : pptDst->y;   /* the part on the screen */
+    int w = (pptDst->x + psize->cx > DisplayWidth(d, s) ? DisplayWidth(d, s) : pptDst->x + psize->cx) - x0;
+    int h = (pptDst->y + psize->cy > DisplayHeight(d, s) ? DisplayHeight(d, s) : pptDst->y + psize->cy) - y0;
+    if (w <= 0 || h <= 0) return 1;
+    /* No compositor: blend once, over what the screen shows beneath now. */
+    XImage *img = XGetImage(d, RootWindow(d, s), x0, y0, w, h, AllPlanes, ZPixmap);
+    if (!img) return 0;
+    for (int y = 0; y < h; y++)
+        for (int x = 0; x < w; x++) {
+            uint32_t argb = 0;
+            get_pixel(selected_object, x0 - pptDst->x + sx + x, y0 - pptDst->y + sy + y, &argb);
+            unsigned long under = XGetPixel(img, x, y);
+            int a = (int)(argb >> 24) * constant / 255, rgb[3];
+            unsigned long masks[3] = { img->red_mask, img->green_mask, img->blue_mask };
+            for (int i = 0; i < 3; i++)
+                rgb[i] = ((int)(argb >> (16 - 8 * i) & 0xFF) * a + channel(under, masks[i]) * (255 - a)) / 255;
+            XPutPixel(img, x, y, rgb_pixel(d, rgb[0] | rgb[1] << 8 | rgb[2] << 16));
+        }
+    trap_begin(d);                               /* the form's window may be gone */
+    Window child = XCreateSimpleWindow(d, (Window)hwnd, x0 - pptDst->x, y0 - pptDst->y, w, h, 0, 0, 0);
+    Pixmap pm = XCreatePixmap(d, child, w, h, DefaultDepth(d, s));
+    GC gc = XCreateGC(d, pm, 0, NULL);
+    XPutImage(d, pm, gc, img, 0, 0, 0, 0, w, h);
+    XSetWindowBackgroundPixmap(d, child, pm);    /* Mono's painting of the form does not cover a child window */
+    XMapWindow(d, child);
+    XFreeGC(d, gc);
+    XFreePixmap(d, pm);
+    int error = trap_end(d);
+    XDestroyImage(img);
+    return !error;
 }
 
 /* ================================ Windows paths ================================

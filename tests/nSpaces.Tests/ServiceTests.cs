@@ -62,13 +62,23 @@ namespace nSpaces.Tests
             return free;
         }
 
-        private static int screenPixel(int x, int y)
+        /// <summary>
+        /// Whether a pixel of the screen's area has the colour, give or take rounding.
+        /// </summary>
+        private static bool screenShows(Rectangle area, Color color)
         {
-            using (Bitmap b = new Bitmap(1, 1))
+            using (Bitmap b = new Bitmap(area.Width, area.Height))
             {
                 using (Graphics g = Graphics.FromImage(b))
-                    g.CopyFromScreen(x, y, 0, 0, new Size(1, 1));
-                return b.GetPixel(0, 0).ToArgb();
+                    g.CopyFromScreen(area.Location, Point.Empty, area.Size);
+                for (int x = 0; x < area.Width; x++)
+                    for (int y = 0; y < area.Height; y++)
+                    {
+                        Color c = b.GetPixel(x, y);
+                        if (Math.Abs(c.R - color.R) + Math.Abs(c.G - color.G) + Math.Abs(c.B - color.B) <= 3)
+                            return true;
+                    }
+                return false;
             }
         }
 
@@ -126,6 +136,8 @@ namespace nSpaces.Tests
             space.wallpaper = picture;
             space.color = Color.FromArgb(255, 200, 30, 40).ToArgb();
             space.tag.postion = (int)TagPostion.TopLeft;
+            space.tag.color = Color.FromArgb(0, 0, 255).ToArgb();
+            space.tag.opacity = 128;
             MyApplication myApp = new MyApplication();
             myApp.path = app;
             space.apps.Add(myApp);
@@ -142,9 +154,12 @@ namespace nSpaces.Tests
             Assert.True(TestEnvironment.waitFor(() => WinAPIUtilities.FindWindow(null, "TagForm") != IntPtr.Zero));
             Assert.Equal(ColorTranslator.ToWin32(Color.FromArgb(200, 30, 40)), WallpaperUtilities.getCurrentDesktopColor());
             // The picture is stretched over the whole screen, the colour under it.
-            Assert.True(TestEnvironment.waitFor(() => screenPixel(20, Screen.PrimaryScreen.Bounds.Height / 2) == Color.FromArgb(0, 160, 0).ToArgb()));
+            Assert.True(TestEnvironment.waitFor(() => screenShows(new Rectangle(20, Screen.PrimaryScreen.Bounds.Height / 2, 1, 1), Color.FromArgb(0, 160, 0))));
+            // The label's blue glyphs, blended half over the green picture, at the top left.
+            Assert.True(TestEnvironment.waitFor(() => screenShows(new Rectangle(0, 0, 200, 60), Color.FromArgb(0, 80, 128))));
             Thread.Sleep(500);
             Assert.Single(File.ReadAllLines(marker));
+            Directory.Delete(folder, true);
         }
     }
 }

@@ -22,12 +22,19 @@ namespace nSpaces.Tests
         /// </summary>
         public static void useFreshDataFolder()
         {
-            if (_folder != null && System.IO.Directory.Exists(_folder))
-                System.IO.Directory.Delete(_folder, true);
+            if (_folder == null)
+                AppDomain.CurrentDomain.DomainUnload += (sender, e) => removeDataFolder();
+            removeDataFolder();
             string name = "nspaces_tests_" + Guid.NewGuid().ToString("N");
             _folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), name);
             FileUtilities.setAppName(name);
             Program.AppIsLocked = false;
+        }
+
+        private static void removeDataFolder()
+        {
+            if (_folder != null && System.IO.Directory.Exists(_folder))
+                System.IO.Directory.Delete(_folder, true);
         }
 
         public static bool waitFor(Func<bool> condition, int milliseconds = 15000)

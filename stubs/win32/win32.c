@@ -427,6 +427,21 @@ static void load_colors(Display *d, Atom prop)
     if (data) XFree(data);
 }
 
+static void mask_bits(unsigned long mask, int *shift, int *bits)   /* where a TrueColor mask lies */
+{
+    *shift = *bits = 0;
+    while (!((mask >> *shift) & 1)) (*shift)++;
+    while ((mask >> (*shift + *bits)) & 1) (*bits)++;
+}
+
+static int channel(unsigned long pixel, unsigned long mask)   /* one colour of a TrueColor pixel, as 8 bits */
+{
+    int shift, bits;
+    mask_bits(mask, &shift, &bits);
+    unsigned long v = (pixel & mask) >> shift;
+    return (int)(bits >= 8 ? v >> (bits - 8) : v * 255 / ((1UL << bits) - 1));
+}
+
 static unsigned long rgb_pixel(Display *d, int colorref)
 {
     int r = colorref & 0xFF, g = (colorref >> 8) & 0xFF, b = (colorref >> 16) & 0xFF;
@@ -434,9 +449,8 @@ static unsigned long rgb_pixel(Display *d, int colorref)
     if (v->class == TrueColor) {
         unsigned long m[3] = { v->red_mask, v->green_mask, v->blue_mask }, c[3] = { r, g, b }, pixel = 0;
         for (int i = 0; i < 3; i++) {      /* scale 8 bits into each mask */
-            int shift = 0, bits = 0;
-            while (!((m[i] >> shift) & 1)) shift++;
-            while ((m[i] >> (shift + bits)) & 1) bits++;
+            int shift, bits;
+            mask_bits(m[i], &shift, &bits);
             pixel |= ((bits >= 8 ? c[i] << (bits - 8) : c[i] >> (8 - bits)) << shift) & m[i];
         }
         return pixel;
@@ -617,15 +631,6 @@ EXPORT int DeleteObject(intptr_t hObject)
     return hObject && dispose && dispose(hObject) == 0;
 }
 
-static int channel(unsigned long pixel, unsigned long mask)   /* one colour of a TrueColor pixel, as 8 bits */
-{
-    int shift = 0, bits = 0;
-    while (!((mask >> shift) & 1)) shift++;
-    while ((mask >> (shift + bits)) & 1) bits++;
-    unsigned long v = (pixel & mask) >> shift;
-    return (int)(bits >= 8 ? v >> (bits - 8) : v * 255 / ((1UL << bits) - 1));
-}
-
 typedef struct { int x, y; } POINT;
 typedef struct { int cx, cy; } SIZE;
 typedef struct { unsigned char BlendOp, BlendFlags, SourceConstantAlpha, AlphaFormat; } BLENDFUNCTION;
@@ -647,13 +652,13 @@ EXPORT int UpdateLayeredWindow(intptr_t hwnd, intptr_t hdcDst, POINT *pptDst, SI
     /* No compositor: blend once, over what the screen shows beneath now. */
     XImage *img = XGetImage(d, RootWindow(d, s), x0, y0, w, h, AllPlanes, ZPixmap);
     if (!img) return 0;
+    unsigned long masks[3] = { img->red_mask, img->green_mask, img->blue_mask };
     for (int y = 0; y < h; y++)
         for (int x = 0; x < w; x++) {
             uint32_t argb = 0;
             get_pixel(selected_object, x0 - pptDst->x + sx + x, y0 - pptDst->y + sy + y, &argb);
             unsigned long under = XGetPixel(img, x, y);
             int a = (int)(argb >> 24) * constant / 255, rgb[3];
-            unsigned long masks[3] = { img->red_mask, img->green_mask, img->blue_mask };
             for (int i = 0; i < 3; i++)
                 rgb[i] = ((int)(argb >> (16 - 8 * i) & 0xFF) * a + channel(under, masks[i]) * (255 - a)) / 255;
             XPutPixel(img, x, y, rgb_pixel(d, rgb[0] | rgb[1] << 8 | rgb[2] << 16));

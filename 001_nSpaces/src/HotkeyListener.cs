@@ -70,44 +70,48 @@ namespace nSpaces{
                             }
                         }
 
-                        // sp stays null when no space name matches the current desktop name, and
-                        // this line then throws.
-                        string wp = sp.wallpaper;
-                        int wpst = sp.WallpaperStyle;
-                        int color = sp.color;
-                        // An empty wallpaper path removes the wallpaper instead of setting one;
-                        // the colour is sent in both branches.
-                        if (0 != wp.Length)
+                        // sp stays null when no space name matches the current desktop name; the
+                        // look and the applications are then left as they are.
+                        if (null != sp)
                         {
-                            WallpaperInfo wallpaper = new WallpaperInfo();
-                            // The stored integer is parsed by its text, so a value such as 2
-                            // becomes the WallpaperStyle member with value 2, even if no member is
-                            // named for it.
-                            wallpaper.style = (WallpaperUtilities.WallpaperStyle)Enum.Parse(typeof(WallpaperUtilities.WallpaperStyle), wpst.ToString());
-                            wallpaper.path = wp;
-                            WindowUtilities.sendWallpaperChangingMessage(XMLUtilities.toXMLString(wallpaper));
-                            WindowUtilities.sendColorChangingMessage(color);
-                        }
-                        else
-                        {
-                            WindowUtilities.sendWallpaperRemovingMessage();
-                            WindowUtilities.sendColorChangingMessage(color);
+                            string wp = sp.wallpaper;
+                            int wpst = sp.WallpaperStyle;
+                            int color = sp.color;
+                            // An empty wallpaper path removes the wallpaper instead of setting one;
+                            // the colour is sent in both branches.
+                            if (0 != wp.Length)
+                            {
+                                WallpaperInfo wallpaper = new WallpaperInfo();
+                                // The stored integer is parsed by its text, so a value such as 2
+                                // becomes the WallpaperStyle member with value 2, even if no member is
+                                // named for it.
+                                wallpaper.style = (WallpaperUtilities.WallpaperStyle)Enum.Parse(typeof(WallpaperUtilities.WallpaperStyle), wpst.ToString());
+                                wallpaper.path = wp;
+                                WindowUtilities.sendWallpaperChangingMessage(XMLUtilities.toXMLString(wallpaper));
+                                WindowUtilities.sendColorChangingMessage(color);
+                            }
+                            else
+                            {
+                                WindowUtilities.sendWallpaperRemovingMessage();
+                                WindowUtilities.sendColorChangingMessage(color);
+                            }
                         }
 
                         WindowUtilities.sendRegistryHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
                         WindowUtilities.sendRegistryHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
                         WindowUtilities.sendRegistryHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
 
-                        if (null != sp.apps && 0 != sp.apps.Count)
+                        if (null != sp && null != sp.apps && 0 != sp.apps.Count)
                         {
                             Onyeyiri.Desktop.WindowCollection wizard_desktopProgram = Onyeyiri.Desktop.GetCurrent().GetWindows();
                             foreach (MyApplication app in sp.apps)
                             {
                                 // The process name is the file name without folder or extension:
-                                // for C:\Tools\notepad.exe, appname is "notepad". A path with no
-                                // dot makes LastIndexOf return -1 and Substring throw.
+                                // for C:\Tools\notepad.exe, appname is "notepad". A name with no
+                                // dot is kept whole.
                                 string appname = app.path.Substring(app.path.LastIndexOf("\\") + 1);
-                                appname = appname.Substring(0, appname.LastIndexOf("."));
+                                if (appname.LastIndexOf(".") >= 0)
+                                    appname = appname.Substring(0, appname.LastIndexOf("."));
                                 Boolean appIsStarted = false;
                                 foreach (Onyeyiri.Desktop.Window win in wizard_desktopProgram)
                                 {

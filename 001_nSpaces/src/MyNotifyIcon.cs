@@ -116,6 +116,10 @@ namespace nSpaces {
 		/// </summary>
 		private void initSpacesMenu() {
 			if (_tsmSpace.DropDownItems.Count > 0) {
+				// The scaled thumbnails were made for these items; the spaces keep their own.
+				foreach (ToolStripItem item in _tsmSpace.DropDownItems) {
+					if (item.Image != null) item.Image.Dispose();
+				}
 				_tsmSpace.DropDownItems.Clear();
 			}
 			
@@ -324,10 +328,11 @@ namespace nSpaces {
 			if (space.password.Length > 0) {//space has a password, let's ask password
 				isCheckPasswordPerformed = true;
 				_isSpacePasswordCorrect = false;
-				_pwdf = new PasswordForm(space);
-				_pwdf.PasswordConfirmed += _pwdf_PasswordConfirmed;
-				_pwdf.Closed += _pwdf_Closed;
-				_pwdf.ShowDialog();
+				using (_pwdf = new PasswordForm(space)) {
+					_pwdf.PasswordConfirmed += _pwdf_PasswordConfirmed;
+					_pwdf.Closed += _pwdf_Closed;
+					_pwdf.ShowDialog();
+				}
 			}
 			if (_isSpacePasswordCorrect == false && isCheckPasswordPerformed) {//because check password is performed and it's false
 				return;
@@ -354,8 +359,8 @@ namespace nSpaces {
 		}
 
 		/// <summary>
-		/// Closes any open child forms and hides the icon; the icon is hidden before the reference
-		/// is dropped.
+		/// Closes any open child forms and hides the icon; the icon is hidden, and it and its menu
+		/// disposed, before the reference is dropped.
 		/// </summary>
 		public void release() {
 			if (_swf != null) {
@@ -379,6 +384,8 @@ namespace nSpaces {
 			_mnuLockItem = null;
 			
 			_nIcon.Visible = false;
+			_nIcon.ContextMenuStrip.Dispose();
+			_nIcon.Dispose();
 			_nIcon = null;
 		}
 	}

@@ -131,15 +131,17 @@ namespace nSpaces {
         private Setting _setting = Setting.getInstance();        
         private SpaceLayout _sl = null;
         /// <summary>
-        /// Builds a single-cell layout; the image slot stays null when the space has no wallpaper,
-        /// and Image.FromFile throws if the file is missing or unreadable.
+        /// Builds a single-cell layout; the image slot stays null when the space has no wallpaper
+        /// or its file is gone, and Image.FromFile throws if the file is unreadable. The file is
+        /// released once it is copied.
         /// </summary>
         private void initSpaceLayout() {
             string[] names = new string[] { this._selectedSpace.name };
             string[] tagIndexes = new string[] { this._selectedSpace.tag.name };            
             Image[] images = new Image[0];
-            if (this._selectedSpace.wallpaper.Length !=0)
-                images = new Image[] { Image.FromFile(this._selectedSpace.wallpaper) };
+            if (this._selectedSpace.wallpaper.Length !=0 && System.IO.File.Exists(this._selectedSpace.wallpaper))
+                using (Image source = Image.FromFile(this._selectedSpace.wallpaper))
+                    images = new Image[] { new Bitmap(source) };
             else 
                 images = new Image[1];
             bool[] isLocked = new bool[] { this._selectedSpace.password.Length > 0 ? true : false};            

@@ -62,8 +62,8 @@ namespace nSpaces
                         WindowUtilities.sendRegistryHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
                         WindowUtilities.sendRegistryHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
                         WindowUtilities.sendRegistryHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
-                        // Stays null when no space name equals the current desktop's name; the
-                        // wallpaper, colour, tag and application steps below then dereference it.
+                        // Stays null when no space name equals the current desktop's name, as when
+                        // the space of this desktop was removed; nothing is applied then.
                         Space _selected = null;
                         foreach (Space sp in _spaces)
                         {
@@ -80,6 +80,10 @@ namespace nSpaces
                         if (_failed_hotkeys_table.Count > 0)
                         {
                             showResetKeyForm();
+                        }
+                        if (_selected == null)
+                        {
+                            break;
                         }
 
                         // Apply the current space's wallpaper, color, tag and applications.
@@ -119,10 +123,11 @@ namespace nSpaces
                             foreach (MyApplication app in _selected.apps)
                             {
                                 // The process name is the file name without its last extension,
-                                // e.g. "C:\\Tools\\edit.exe" gives "edit". A path with no "."
-                                // makes LastIndexOf return -1 and Substring throw.
+                                // e.g. "C:\\Tools\\edit.exe" gives "edit"; a name with no "." is kept
+                                // whole.
                                 String _pro_name = app.path.Substring(app.path.LastIndexOf("\\") + 1);
-                                _pro_name = _pro_name.Substring(0, _pro_name.LastIndexOf("."));
+                                if (_pro_name.LastIndexOf(".") >= 0)
+                                    _pro_name = _pro_name.Substring(0, _pro_name.LastIndexOf("."));
                                 bool _isRunning = false;
                                 foreach (Onyeyiri.Desktop.Window w in wc)
                                 {
@@ -160,24 +165,24 @@ namespace nSpaces
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         Program._SpaceHotkey_OnHotkey(hotkey);
                         break;
-                    // "1000" stands for "Message_Succeed"
+                    // "1000" stands for HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER: the
+                    // switcher's hotkey could not be registered. The service sends "check_app_key"
+                    // after each failure, which clears the table before the next one arrives.
                     case "1000":
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
-                        // Hashtable.Add throws on a duplicate key, so a second reply with the same
-                        // code before the table is cleared throws here.
                         _failed_hotkeys_table.Add("1000", hotkey);
                         break;
-                    // "1002" stands for "Message_Failure_Alreadyregistered"
+                    // "1002" stands for HOTKEY_FOR_NEXT_SPACE: the next space's hotkey failed.
                     case "1002":
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         _failed_hotkeys_table.Add("1002", hotkey);
                         break;
-                    // "1001" stands for "Message_Failure_Internaterror"
+                    // "1001" stands for HOTKEY_FOR_PREVIOUS_SPACE: the previous space's hotkey failed.
                     case "1001":
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         _failed_hotkeys_table.Add("1001", hotkey);
                         break;
-                    // "1003" stands for "Messaeg_Failure_Switcher_Internaterror"
+                    // "1003" stands for HOTKEY_FOR_SPACE: a space's hotkey failed.
                     case "1003":
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         // The replies come after all registrations are sent, so the space is the
@@ -189,9 +194,8 @@ namespace nSpaces
                                 _space_name = sp.name;
                             }
                         }
-                        // All "1003" failures share one dictionary keyed by space name; a space
-                        // that fails again replaces its entry. A second "1003" before
-                        // showResetKeyForm clears the table makes Add throw.
+                        // The "1003" failures since the last reset form share one dictionary keyed
+                        // by space name; a space that fails again replaces its entry.
                         _space_hotkeys[_space_name] = hotkey;
                         _failed_hotkeys_table.Add("1003", _space_hotkeys);
                         break;
@@ -264,12 +268,14 @@ namespace nSpaces
 
         private void showResetKeyForm()
         {
-            // The form gets a copy because the live table is cleared right after Show; new
-            // failures can then collect without changing what the form shows.
+            // The form gets a copy because the live table is cleared right after Show, and the
+            // space failures a new dictionary; new failures can then collect without changing
+            // what the form shows.
             HotkeyRegisteredFailedForm _failed_hotkey_form = new HotkeyRegisteredFailedForm((Hashtable)_failed_hotkeys_table.Clone(), _setting, _spaces);
             _failed_hotkey_form.DataSaved += new HotkeyRegisteredFailedForm.Saved(hrff_DataSaved);
             _failed_hotkey_form.Show();
             _failed_hotkeys_table.Clear();
+            _space_hotkeys = new Dictionary<String, MyHotkey>();
         }
 		#endregion
 		#region Windows窗体设计器生成的代码

@@ -145,6 +145,12 @@ namespace nSpaces
         /// </summary>
         private void btnSave_Click(object sender, EventArgs e)
         {
+            // A password that the confirm box does not repeat is not saved; the dialog stays open.
+            if (chkEnterPassword.Checked && txtPass.Text != txtPass2.Text)
+            {
+                MessageBox.Show(MyResourceManager.getInstance("nSpaces").getString("WrongPassword", System.Threading.Thread.CurrentThread.CurrentUICulture), this.Text);
+                return;
+            }
             this.saveSettings();
             if (this.DataSaved != null)
                 this.DataSaved();
@@ -213,8 +219,8 @@ namespace nSpaces
         {
             this._Setting.IsStartup = chkStartup.Checked;
             this._Setting.isPasswordNeeded = chkEnterPassword.Checked;
-            // Only the second box is stored, and it is stored even when the password option is
-            // unchecked.
+            // The second box is stored, even when the password option is unchecked; btnSave_Click
+            // has checked that it repeats the first.
             this._Setting.Password = txtPass2.Text;
             this._Setting.isBackgroundImageShowed = this.chkShowBackgroundImage.Checked;
 

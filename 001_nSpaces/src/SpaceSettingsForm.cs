@@ -492,6 +492,7 @@ namespace nSpaces
             // _spaces.
             Space spc = _spaces.ElementAt(int.Parse(box.Text) - 1);
             _selectedSpace = spc;
+            tabControl1.Enabled = true;
             if (_selectedSpace != null)
             {
                 // Each assignment below can raise the control's change handler, which writes the
@@ -545,10 +546,12 @@ namespace nSpaces
             {
                 try
                 {
-                     // Opening the file only proves it is readable. On failure the message is
-                     // shown and the path is left unchanged.
-                     if ((openFileDialog1.OpenFile()) != null)
+                     // Opening the file only proves it is readable, so it is closed at once. On
+                     // failure the message is shown and the path is left unchanged.
+                     System.IO.Stream stream = openFileDialog1.OpenFile();
+                     if (stream != null)
                      {
+                         stream.Close();
                          txtWallaperPath.Text = openFileDialog1.FileName;
                      }
                 }
@@ -597,8 +600,10 @@ namespace nSpaces
             {
                 try
                 {
-                    if ((openFileDialog1.OpenFile()) != null)
+                    System.IO.Stream stream = openFileDialog1.OpenFile();
+                    if (stream != null)
                     {
+                        stream.Close();
                         clbApps.BeginUpdate();
                         clbApps.Items.Add(openFileDialog1.FileName, true);
                         clbApps.EndUpdate();
@@ -740,6 +745,8 @@ namespace nSpaces
             // changes pass 0 instead.
             SpaceLayout _spaceLayout = initSpaceLayout(_rows, _columns, 1);
             adjustThumbnailPanelSize(_spaceLayout.Width, _spaceLayout.Height);
+            // The tabs edit the selected space, so they wait until a thumbnail is picked.
+            tabControl1.Enabled = false;
         }
         void txtPass_TextChanged(object sender, EventArgs e)
         {

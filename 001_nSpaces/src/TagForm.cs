@@ -54,6 +54,7 @@ namespace nSpaces
                     // because the window is blended per pixel.
                     g.Clear(Color.Transparent);
                     g.DrawString(_text, _default_font, brush, new PointF(0f, 0f));
+                    brush.Dispose();
                 }
                 using (MemoryStream ms = new MemoryStream())
                 {

@@ -274,11 +274,19 @@ namespace nSpaces
 
         private void setImage()
         {
-            // The thumbnail is stretched to 250x150, so the aspect ratio is not kept.
+            // The thumbnail is stretched to 250x150, so the aspect ratio is not kept. A picture
+            // that is gone leaves no thumbnail; the file is released once it is copied.
             System.Drawing.Size s = new System.Drawing.Size(250, 150);
-            System.Drawing.Bitmap img = new System.Drawing.Bitmap(
-                System.Drawing.Bitmap.FromFile(_wallpaper), s);
-            _image = img;
+            if (!System.IO.File.Exists(_wallpaper))
+            {
+                _image = null;
+                return;
+            }
+            using (System.Drawing.Image source = System.Drawing.Bitmap.FromFile(_wallpaper))
+            {
+                System.Drawing.Bitmap img = new System.Drawing.Bitmap(source, s);
+                _image = img;
+            }
         }
 
         public System.Drawing.Image getImage()

@@ -26,12 +26,13 @@ namespace BS_Hotkey_Hook_Service
         private Setting() { }
 
         /// <summary>
-        /// These defaults apply until init() runs; the three hotkeys stay null until then.
+        /// These defaults apply until init() runs; the three hotkeys have no key until then, and
+        /// keep none when the settings file leaves them out.
         /// </summary>
         bool _isStartup = true;
-        nSpaces.MyHotkey _myHotkey = null;
-        nSpaces.MyHotkey _myShowNextHotkey = null;
-        nSpaces.MyHotkey _myShowPreHotkey = null;
+        nSpaces.MyHotkey _myHotkey = new nSpaces.MyHotkey();
+        nSpaces.MyHotkey _myShowNextHotkey = new nSpaces.MyHotkey();
+        nSpaces.MyHotkey _myShowPreHotkey = new nSpaces.MyHotkey();
         int _spaceCount = 4;
         bool _isPasswordNeeded = false;
 
@@ -144,8 +145,7 @@ namespace BS_Hotkey_Hook_Service
             _switcherCols = temp.SwitcherCols;
             {
                 // Each hotkey is rebuilt from Hotkey and Modifiers only, so no other MyHotkey
-                // state is carried over. If a hotkey in temp is null, this throws
-                // NullReferenceException, and any hotkeys after it keep their old values.
+                // state is carried over.
                 nSpaces.MyHotkey h = new nSpaces.MyHotkey();
                 h.Hotkey = temp.HotkeyOfSwitcher.Hotkey;
                 h.Modifiers = temp.HotkeyOfSwitcher.Modifiers;

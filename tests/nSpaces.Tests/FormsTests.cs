@@ -168,10 +168,32 @@ namespace nSpaces.Tests
             Application.DoEvents();
             ((CheckBox)TestEnvironment.field(form, "chkStartup")).Checked = true;
             ((CheckBox)TestEnvironment.field(form, "chkShowBackgroundImage")).Checked = false;
+            ((CheckBox)TestEnvironment.field(form, "chkEnterPassword")).Checked = true;
+            ((TextBox)TestEnvironment.field(form, "txtPass")).Text = "abc";
+            ((TextBox)TestEnvironment.field(form, "txtPass2")).Text = "abd";
+            // A confirm box that does not repeat the password: a message, and nothing is saved.
+            int messages = 0;
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    messages++;
+                    modal.Close();
+                }
+            };
+            timer.Start();
+            click(form, "btnSave");
+            timer.Stop();
+            Assert.Equal(1, messages);
+            Assert.False(form.IsDisposed);
+            ((TextBox)TestEnvironment.field(form, "txtPass2")).Text = "abc";
             click(form, "btnSave");
 
             Setting.getInstance().init();
             Assert.False(Setting.getInstance().isBackgroundImageShowed);
+            Assert.Equal("abc", Setting.getInstance().Password);
             using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
             {
                 Assert.Equal(Application.ExecutablePath, run.GetValue("nSpaces"));
@@ -184,6 +206,8 @@ namespace nSpaces.Tests
             SpaceSettingsForm form = new SpaceSettingsForm();
             form.Show();
             Application.DoEvents();
+            // Nothing can be typed before a space is picked.
+            Assert.False(((TextBox)TestEnvironment.field(form, "txtLabel")).Enabled);
             click(form, "btnAddRow");
             Panel grid = (Panel)TestEnvironment.field(form, "panel2");
             Assert.Equal(6, grid.Controls.OfType<Button>().Count());

@@ -101,11 +101,16 @@ namespace nSpaces.Tests
             Space space = Spaces.getInstance().First(s => s.name == "Space 3");
             space.HotKey = new MyHotkey(Keys.S, 8);
             space.save();
+            Space other = Spaces.getInstance().First(s => s.name == "Space 4");
+            other.HotKey = new MyHotkey(Keys.Left, 6);
+            other.save();
             startListener();
 
-            Assert.True(TestEnvironment.waitFor(() => TestEnvironment.openForm<HotkeyRegisteredFailedForm>() != null));
+            // Each failure gets a form of its own, which lists only that space.
+            Assert.True(TestEnvironment.waitFor(() => Application.OpenForms.OfType<HotkeyRegisteredFailedForm>().Count() == 2));
             HotkeyRegisteredFailedForm form = TestEnvironment.openForm<HotkeyRegisteredFailedForm>();
             Assert.Contains(form.Controls.OfType<Label>(), l => l.Text.StartsWith("Space 3"));
+            Assert.Equal(new[] { "Space 4: Ctrl+Shift+Left" }, Application.OpenForms.OfType<HotkeyRegisteredFailedForm>().Last().Controls.OfType<Label>().Select(l => l.Text));
             form.Controls.OfType<TextBox>().Single().Name = "F9";
             ((Button)TestEnvironment.field(form, "btnSave")).PerformClick();
 
@@ -160,6 +165,50 @@ namespace nSpaces.Tests
             Thread.Sleep(500);
             Assert.Single(File.ReadAllLines(marker));
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void ASpaceWhosePictureIsGoneStartsAndShowsItsColourAndTheServiceStays()
+        {
+            string picture = Path.Combine(Path.GetTempPath(), "nspaces_tests_" + Guid.NewGuid().ToString("N") + ".png");
+            using (Bitmap bmp = new Bitmap(8, 8))
+                bmp.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            Space space = Spaces.getInstance().First.Value;
+            space.wallpaper = picture;
+            space.color = Color.FromArgb(255, 10, 120, 30).ToArgb();
+            space.save();
+            File.Delete(picture);
+            Program.init();
+            startListener();
+
+            Assert.True(TestEnvironment.waitFor(() => WallpaperUtilities.getCurrentDesktopColor() == ColorTranslator.ToWin32(Color.FromArgb(10, 120, 30))));
+            TestEnvironment.waitFor(() => false, 1000);
+            Assert.True(WindowUtilities.isHotkeyServiceStarted());
+            // Its preview shows it without the picture.
+            Program._PreviewFormHotkey_OnHotkey(Setting.getInstance().HotkeyOfShowPreWin);
+            Program._PreviewFormHotkey_OnHotkey(Setting.getInstance().HotkeyOfShowNextWin);
+            Assert.Equal("Default", ((Space)TestEnvironment.field(TestEnvironment.openForm<PreviewSpaceForm>(), "_selectedSpace")).name);
+        }
+
+        [Fact]
+        public void ListenerOnADesktopThatHasNoSpaceRegistersTheHotkeysWithoutFailing()
+        {
+            Space space = Spaces.getInstance().First.Value;
+            space.action = nSpaces.Constants.SpaceConstants.ACTION_DELETED;
+            space.save();
+            Exception failure = null;
+            System.Threading.ThreadExceptionEventHandler handler = (sender, e) => failure = e.Exception;
+            Application.ThreadException += handler;
+            try
+            {
+                startListener();
+                TestEnvironment.waitFor(() => false, 1000);
+            }
+            finally
+            {
+                Application.ThreadException -= handler;
+            }
+            Assert.Null(failure);
         }
     }
 }

@@ -31,6 +31,7 @@ namespace nSpaces.Tests
             Program.init();
             Setting setting = Setting.getInstance();
             setting.HotkeyOfSwitcher = new MyHotkey(Keys.F9, 1);
+            setting.HotkeyOfShowNextWin = null;
             setting.save();
             Space last = Spaces.getInstance().Last.Value;
             last.Index = 0;
@@ -39,6 +40,9 @@ namespace nSpaces.Tests
             Program.init();
 
             Assert.Equal(new MyHotkey(Keys.F9, 1), Setting.getInstance().HotkeyOfSwitcher);
+            // A hotkey the file leaves out has no key.
+            Assert.Equal(new MyHotkey(), Setting.getInstance().HotkeyOfShowNextWin);
+            Assert.Equal(new MyHotkey(Keys.Left, 6), Setting.getInstance().HotkeyOfShowPreWin);
             Assert.Equal(new[] { "Space 4", "Default", "Space 2", "Space 3" }, Spaces.getInstance().Select(s => s.name));
         }
 

@@ -9,8 +9,8 @@ namespace nSpaces.Utilities {
 
         }
         /// <summary>
-        /// Any exception, including a cast failure when tmp is not a Space, is caught and ignored,
-        /// so callers get no failure signal.
+        /// Any exception, including a cast failure when tmp is not a Space, is caught, so callers
+        /// get no failure signal; the hotkey service stopped here is then started again.
         /// </summary>
         public static void showDesktop(Object tmp) {
             try {
@@ -49,6 +49,8 @@ namespace nSpaces.Utilities {
 
                 }
             } catch (Exception) {
+                if (!WindowUtilities.isHotkeyServiceStarted())
+                    Process.Start(FileUtilities.getServicePath());
             }
         }
         /// <summary>

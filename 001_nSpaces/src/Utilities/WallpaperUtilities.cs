@@ -35,6 +35,10 @@ namespace nSpaces.Utilities
         /// showing a new one.
         /// </summary>
         private static TagForm _tf;
+        /// <summary>
+        /// Held while a wallpaper change writes the BMP copy, whose file name is fixed.
+        /// </summary>
+        private static readonly object _wallpaperLock = new object();
 
         #region Private methods
         private static void setReistryKeyForConvertedWallpaper(string path) {
@@ -117,10 +121,20 @@ namespace nSpaces.Utilities
 
         /// <summary>
         /// The cast throws InvalidCastException unless the thread was started with a WallpaperInfo.
+        /// Changes run one at a time; a picture that is gone leaves the wallpaper as it was.
         /// </summary>
         private static void changeWallpaper(object info) {
             WallpaperInfo winfo = (WallpaperInfo)info;
-            changeWallpaper(winfo.path, winfo.style);
+            lock (_wallpaperLock)
+            {
+                try
+                {
+                    changeWallpaper(winfo.path, winfo.style);
+                }
+                catch (System.IO.FileNotFoundException)
+                {
+                }
+            }
         }
 
         /// <summary>
@@ -245,8 +259,9 @@ namespace nSpaces.Utilities
                     SolidBrush brush = new SolidBrush(Color.FromArgb(tag.opacity, Color.FromArgb(tag.color)));
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                     g.FillPath(brush, gp);
+                    brush.Dispose();
                 }
-                WinAPIUtilities.ReleaseDC(IntPtr.Zero, desktopDC);
+                WinAPIUtilities.ReleaseDC(WinAPIUtilities.GetDesktopWindow(), desktopDC);
             }
         }
 

@@ -3,7 +3,7 @@
 # unset, starts an Xvfb display with the stand-in shell first (stubs/env.sh).
 set -e
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
-dotnet build "$ROOT/002_BSHotkeyHookService/BriririxService.csproj" -nologo -v q
+dotnet build "$ROOT/BS_Hotkey_Hook_Service/BriririxService.csproj" -nologo -v q
 FIRST_DISPLAY=10
 . "$ROOT/stubs/env.sh"
 [ -n "$STARTED_DISPLAY" ] && echo "The tray program runs on display $STARTED_DISPLAY (look: import -display $STARTED_DISPLAY -window root shot.png)"

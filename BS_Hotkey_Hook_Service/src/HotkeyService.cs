@@ -68,28 +68,28 @@ namespace BS_Hotkey_Hook_Service
         {
             switch (tag)
             {
-                case WMCopyDataUtilities.REGISTRY_SWITCHER_HOTKEY:
+                case WMCopyDataUtilities.REGISTER_SWITCHER_HOTKEY:
                     register(SWITCHER_ID, toHotkey(data), HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER, WMCopyDataUtilities.CHECK_APP_HOTKEY);
                     break;
-                case WMCopyDataUtilities.REGISTRY_PREV_HOTKEY:
+                case WMCopyDataUtilities.REGISTER_PREV_HOTKEY:
                     register(PREVIOUS_ID, toHotkey(data), HotkeyRegsiteredFailedContants.HOTKEY_FOR_PREVIOUS_SPACE, WMCopyDataUtilities.CHECK_APP_HOTKEY);
                     break;
-                case WMCopyDataUtilities.REGISTRY_NEXT_HOTKEY:
+                case WMCopyDataUtilities.REGISTER_NEXT_HOTKEY:
                     register(NEXT_ID, toHotkey(data), HotkeyRegsiteredFailedContants.HOTKEY_FOR_NEXT_SPACE, WMCopyDataUtilities.CHECK_APP_HOTKEY);
                     break;
-                case WMCopyDataUtilities.REGISTRY_SPACE_HOTKEY:
+                case WMCopyDataUtilities.REGISTER_SPACE_HOTKEY:
                     register(_nextSpaceId++, toHotkey(data), HotkeyRegsiteredFailedContants.HOTKEY_FOR_SPACE, WMCopyDataUtilities.CHECK_SPACE_HOTKEY);
                     break;
-                case WMCopyDataUtilities.UNREGISTRY_SWITCHER_HOTKEY:
+                case WMCopyDataUtilities.UNREGISTER_SWITCHER_HOTKEY:
                     unregister(SWITCHER_ID);
                     break;
-                case WMCopyDataUtilities.UNREGISTRY_PREV_HOTKEY:
+                case WMCopyDataUtilities.UNREGISTER_PREV_HOTKEY:
                     unregister(PREVIOUS_ID);
                     break;
-                case WMCopyDataUtilities.UNREGISTRY_NEXT_HOTKEY:
+                case WMCopyDataUtilities.UNREGISTER_NEXT_HOTKEY:
                     unregister(NEXT_ID);
                     break;
-                case WMCopyDataUtilities.UNREGISTRY_SPACE_HOTKEY:
+                case WMCopyDataUtilities.UNREGISTER_SPACE_HOTKEY:
                     // Only a space hotkey named in the data is released.
                     if (data.Length > 0)
                     {

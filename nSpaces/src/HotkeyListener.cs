@@ -63,7 +63,7 @@ namespace nSpaces{
                         // because a refresh can change any of them.
                         foreach (Space s in _spaces)
                         {
-                            WindowUtilities.sendRegistryHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(s.HotKey));
+                            WindowUtilities.sendRegisterHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(s.HotKey));
                             if (s.name.Equals(Onyeyiri.Desktop.GetCurrent().DesktopName))
                             {
                                 sp = s;
@@ -97,13 +97,13 @@ namespace nSpaces{
                             }
                         }
 
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
 
                         if (null != sp && null != sp.apps && 0 != sp.apps.Count)
                         {
-                            Onyeyiri.Desktop.WindowCollection wizard_desktopProgram = Onyeyiri.Desktop.GetCurrent().GetWindows();
+                            Onyeyiri.Desktop.WindowCollection desktopWindows = Onyeyiri.Desktop.GetCurrent().GetWindows();
                             foreach (MyApplication app in sp.apps)
                             {
                                 // The process name is the file name without folder or extension:
@@ -113,7 +113,7 @@ namespace nSpaces{
                                 if (appname.LastIndexOf(".") >= 0)
                                     appname = appname.Substring(0, appname.LastIndexOf("."));
                                 Boolean appIsStarted = false;
-                                foreach (Onyeyiri.Desktop.Window win in wizard_desktopProgram)
+                                foreach (Onyeyiri.Desktop.Window win in desktopWindows)
                                 {
                                     // A program counts as running when any window title on the
                                     // current desktop contains appname, so a longer title that

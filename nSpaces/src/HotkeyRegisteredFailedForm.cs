@@ -149,18 +149,18 @@ namespace nSpaces
                 {
                     case HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER:
                         _setting.HotkeyOfSwitcher = hotkey;
-                        keys[WMCopyDataUtilities.REGISTRY_SWITCHER_HOTKEY] = hotkey;
-                        unkeys[WMCopyDataUtilities.UNREGISTRY_SWITCHER_HOTKEY] = row.oldKey;
+                        keys[WMCopyDataUtilities.REGISTER_SWITCHER_HOTKEY] = hotkey;
+                        unkeys[WMCopyDataUtilities.UNREGISTER_SWITCHER_HOTKEY] = row.oldKey;
                         break;
                     case HotkeyRegsiteredFailedContants.HOTKEY_FOR_PREVIOUS_SPACE:
                         _setting.HotkeyOfShowPreWin = hotkey;
-                        keys[WMCopyDataUtilities.REGISTRY_PREV_HOTKEY] = hotkey;
-                        unkeys[WMCopyDataUtilities.UNREGISTRY_PREV_HOTKEY] = row.oldKey;
+                        keys[WMCopyDataUtilities.REGISTER_PREV_HOTKEY] = hotkey;
+                        unkeys[WMCopyDataUtilities.UNREGISTER_PREV_HOTKEY] = row.oldKey;
                         break;
                     case HotkeyRegsiteredFailedContants.HOTKEY_FOR_NEXT_SPACE:
                         _setting.HotkeyOfShowNextWin = hotkey;
-                        keys[WMCopyDataUtilities.REGISTRY_NEXT_HOTKEY] = hotkey;
-                        unkeys[WMCopyDataUtilities.UNREGISTRY_NEXT_HOTKEY] = row.oldKey;
+                        keys[WMCopyDataUtilities.REGISTER_NEXT_HOTKEY] = hotkey;
+                        unkeys[WMCopyDataUtilities.UNREGISTER_NEXT_HOTKEY] = row.oldKey;
                         break;
                     default:
                         foreach (Space sp in _spaces)
@@ -171,8 +171,8 @@ namespace nSpaces
                                 sp.save();
                             }
                         }
-                        keys[WMCopyDataUtilities.REGISTRY_SPACE_HOTKEY] = hotkey;
-                        unkeys[WMCopyDataUtilities.UNREGISTRY_SPACE_HOTKEY] = row.oldKey;
+                        keys[WMCopyDataUtilities.REGISTER_SPACE_HOTKEY] = hotkey;
+                        unkeys[WMCopyDataUtilities.UNREGISTER_SPACE_HOTKEY] = row.oldKey;
                         break;
                 }
             }

@@ -59,9 +59,9 @@ namespace nSpaces
                         // loaded at start-up.
                         _setting.init();
                         _spaces.init();
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
-                        WindowUtilities.sendRegistryHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
+                        WindowUtilities.sendRegisterHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
                         // Stays null when no space name equals the current desktop's name, as when
                         // the space of this desktop was removed; nothing is applied then.
                         Space _selected = null;
@@ -72,7 +72,7 @@ namespace nSpaces
                                 _selected = sp;
                             }
                             _space_name = sp.name;
-                            WindowUtilities.sendRegistryHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(sp.HotKey));
+                            WindowUtilities.sendRegisterHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(sp.HotKey));
                         }
                         // Failures reported by the service so far are shown once and the table is
                         // then cleared. Replies that come after this point wait for a
@@ -225,12 +225,12 @@ namespace nSpaces
         {
             foreach (String tag in unkeys.Keys)
             {
-                WindowUtilities.sendUnregistryHotkeyMessage(tag);
+                WindowUtilities.sendUnregisterHotkeyMessage(tag);
             }
 
             foreach (String tag in keys.Keys)
             {
-                WindowUtilities.sendRegistryHotkeyMessage(tag, XMLUtilities.toXMLString(keys[tag]));
+                WindowUtilities.sendRegisterHotkeyMessage(tag, XMLUtilities.toXMLString(keys[tag]));
             }
         }
         private void HotkeyListener_Load(object sender, EventArgs e)

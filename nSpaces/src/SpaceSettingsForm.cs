@@ -56,7 +56,7 @@ namespace nSpaces
         private TabPage tbHotKey;
         private Button btnFile;
         private ComboBox cmbWallpaperStyle;
-        private TextBox txtWallaperPath;
+        private TextBox txtWallpaperPath;
         private Button btnColor;
         private CheckedListBox clbApps;
         private ColorDialog colorDialog1;
@@ -122,7 +122,7 @@ namespace nSpaces
             tbWallpaper = new TabPage();
             btnFile = new Button();
             cmbWallpaperStyle = new ComboBox();
-            txtWallaperPath = new TextBox();
+            txtWallpaperPath = new TextBox();
             tbColor = new TabPage();
             btnColor = new Button();
             tbApps = new TabPage();
@@ -230,7 +230,7 @@ namespace nSpaces
             //tbWallpaper
             tbWallpaper.Controls.Add(btnFile);
             tbWallpaper.Controls.Add(cmbWallpaperStyle);
-            tbWallpaper.Controls.Add(txtWallaperPath);
+            tbWallpaper.Controls.Add(txtWallpaperPath);
             tbWallpaper.Location = new Point(4, 23);
             tbWallpaper.Name = "tbWallpaper";
             tbWallpaper.Padding = new Padding(3);
@@ -253,12 +253,12 @@ namespace nSpaces
             cmbWallpaperStyle.Size = new Size(131, 22);
             cmbWallpaperStyle.TabIndex = 8;
             cmbWallpaperStyle.SelectionChangeCommitted += new EventHandler(cmbWallpaperStyle_SelectionChangeCommitted);
-            //txtWallaperPath
-            txtWallaperPath.Location = new Point(20, 22);
-            txtWallaperPath.Name = "txtWallaperPath";
-            txtWallaperPath.Size = new Size(329, 22);
-            txtWallaperPath.TabIndex = 6;
-            txtWallaperPath.TextChanged += new EventHandler(txtWallpaperPath_TextChanged);
+            //txtWallpaperPath
+            txtWallpaperPath.Location = new Point(20, 22);
+            txtWallpaperPath.Name = "txtWallpaperPath";
+            txtWallpaperPath.Size = new Size(329, 22);
+            txtWallpaperPath.TabIndex = 6;
+            txtWallpaperPath.TextChanged += new EventHandler(txtWallpaperPath_TextChanged);
             //tbColor
             tbColor.Controls.Add(btnColor);
             tbColor.Location = new Point(4, 23);
@@ -498,7 +498,7 @@ namespace nSpaces
                 // Each assignment below can raise the control's change handler, which writes the
                 // same value straight back into _selectedSpace. So _selectedSpace must be set
                 // first.
-                txtWallaperPath.Text = _selectedSpace.wallpaper;
+                txtWallpaperPath.Text = _selectedSpace.wallpaper;
                 cmbWallpaperStyle.SelectedValue = _selectedSpace.WallpaperStyle;
                 btnColor.BackColor = Color.FromArgb(_selectedSpace.color);
                 txtLabel.Text = _selectedSpace.tag.name;
@@ -552,7 +552,7 @@ namespace nSpaces
                      if (stream != null)
                      {
                          stream.Close();
-                         txtWallaperPath.Text = openFileDialog1.FileName;
+                         txtWallpaperPath.Text = openFileDialog1.FileName;
                      }
                 }
                 catch (Exception ex)
@@ -727,10 +727,10 @@ namespace nSpaces
             tabControl1.TabIndex = btnRemoveColumn.TabIndex + 1;
             //control in tabControl1
             txtLabel.TabIndex = tabControl1.TabIndex + 1;
-            // txtLabel and txtWallaperPath share an index, because they sit on different tab
+            // txtLabel and txtWallpaperPath share an index, because they sit on different tab
             // pages.
-            txtWallaperPath.TabIndex = tabControl1.TabIndex + 1;
-            btnFile.TabIndex = txtWallaperPath.TabIndex + 1;
+            txtWallpaperPath.TabIndex = tabControl1.TabIndex + 1;
+            btnFile.TabIndex = txtWallpaperPath.TabIndex + 1;
             cmbWallpaperStyle.TabIndex = btnFile.TabIndex + 1;
             txtPass.TabIndex = cmbWallpaperStyle.TabIndex + 1;
             // Wired here rather than in the designer, so the password is written to the selected

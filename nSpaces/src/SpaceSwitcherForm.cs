@@ -20,7 +20,7 @@ namespace nSpaces
         /// <summary>
         /// Defaults to 0, which is WallpaperStyle.Centered.
         /// </summary>
-        private WallpaperUtilities.WallpaperStyle s;
+        private WallpaperUtilities.WallpaperStyle wallpaperStyle;
 
         public WallpaperInfo()
         { 
@@ -46,10 +46,10 @@ namespace nSpaces
 
         public WallpaperUtilities.WallpaperStyle style {
             set {
-                s = value;
+                wallpaperStyle = value;
             }
             get {
-                return s;
+                return wallpaperStyle;
             }
         }
     }
@@ -245,7 +245,7 @@ namespace nSpaces
             this.KeyPreview = true;
             this.BackColor = Color.FromArgb(SpaceSwitcherFormConstants.FORM_BACKCOLOR_R,
                 SpaceSwitcherFormConstants.FORM_BACKCOLOR_G, SpaceSwitcherFormConstants.FORM_BACKCOLOR_B);
-            this.ClientSize = new Size(SpaceSwitcherFormConstants.FORM_WIDTH, SpaceSwitcherFormConstants.FORM_HEIGTH);
+            this.ClientSize = new Size(SpaceSwitcherFormConstants.FORM_WIDTH, SpaceSwitcherFormConstants.FORM_HEIGHT);
             this.KeyUp += new KeyEventHandler(SpaceSwitcherForm_KeyUp);
             this.FormClosed += new FormClosedEventHandler(SpaceSwitcherForm_FormClosed);
             initSpaceLayout();
@@ -267,7 +267,7 @@ namespace nSpaces
             }
             SpaceLayout layout = new SpaceLayout(_setting.SwitcherRows, _setting.SwitcherCols, names, tags, images, isLocked);
             layout.ThumbnailWidth = SpaceSwitcherFormConstants.SPACE_THUMBNAIL_WIDTH;
-            layout.ThumbnailHeight = SpaceSwitcherFormConstants.SPACE_THUMBNAIL_HEIGTH;
+            layout.ThumbnailHeight = SpaceSwitcherFormConstants.SPACE_THUMBNAIL_HEIGHT;
             WindowUtilities.setSpaceLayout(layout, this, new SpaceLayout.KeyUpEventHandler(box_KeyUp),
                 new SpaceLayout.ClickEventHandler(box_Click), new SpaceLayout.DragDropEventHandler(box_DragDrop), 10, 0, false);
             if (layout.Width > this.ClientSize.Width || layout.Height > this.ClientSize.Height)

@@ -264,7 +264,7 @@ namespace nSpaces
             return p;
         }
 
-        public void exitAppication()
+        public void exitApplication()
         {
             lock (this)
             {

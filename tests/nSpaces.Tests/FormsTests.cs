@@ -252,9 +252,9 @@ namespace nSpaces.Tests
             boxes[1].Name = "F9";
             click(form, "btnSave");
 
-            Assert.Equal(new MyHotkey(Keys.F8, 8), keys[WMCopyDataUtilities.REGISTRY_SWITCHER_HOTKEY]);
-            Assert.Equal(new MyHotkey(Keys.F9, 8), keys[WMCopyDataUtilities.REGISTRY_SPACE_HOTKEY]);
-            Assert.Equal(new MyHotkey(Keys.S, 8), unkeys[WMCopyDataUtilities.UNREGISTRY_SWITCHER_HOTKEY]);
+            Assert.Equal(new MyHotkey(Keys.F8, 8), keys[WMCopyDataUtilities.REGISTER_SWITCHER_HOTKEY]);
+            Assert.Equal(new MyHotkey(Keys.F9, 8), keys[WMCopyDataUtilities.REGISTER_SPACE_HOTKEY]);
+            Assert.Equal(new MyHotkey(Keys.S, 8), unkeys[WMCopyDataUtilities.UNREGISTER_SWITCHER_HOTKEY]);
             Program.init();
             Assert.Equal(new MyHotkey(Keys.F8, 8), Setting.getInstance().HotkeyOfSwitcher);
             Assert.Equal(new MyHotkey(Keys.F9, 8), Spaces.getInstance().First(s => s.name == "Space 3").HotKey);

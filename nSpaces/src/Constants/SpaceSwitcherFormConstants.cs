@@ -15,14 +15,14 @@ namespace nSpaces.Constants
     public class SpaceSwitcherFormConstants
     {
         public const int FORM_WIDTH = 550,
-                         FORM_HEIGTH = 350,
+                         FORM_HEIGHT = 350,
                          FORM_BACKCOLOR_R = 60,
                          FORM_BACKCOLOR_G = 60,
                          FORM_BACKCOLOR_B = 60,
                          SPACE_COLS = 1,
                          SPACE_ROWS = 2,
                          SPACE_THUMBNAIL_WIDTH = 250,
-                         SPACE_THUMBNAIL_HEIGTH = 150,
+                         SPACE_THUMBNAIL_HEIGHT = 150,
                          SPACE_THUMBNAIL_BACK_COLOR_R = 28,
                          SPACE_THUMBNAIL_BACK_COLOR_B = 28,
                          SPACE_THUMBNAIL_BACK_COLOR_G = 28;

@@ -9,31 +9,31 @@ namespace nSpaces.Utilities {
 
         }
         /// <summary>
-        /// Any exception, including a cast failure when tmp is not a Space, is caught, so callers
+        /// Any exception, including a cast failure when space is not a Space, is caught, so callers
         /// get no failure signal; the hotkey service stopped here is then started again.
         /// </summary>
-        public static void showDesktop(Object tmp) {
+        public static void showDesktop(Object space) {
             try {
                 // The hotkey service is stopped before switching and relaunched on the target
                 // desktop only when this program is not being started there.
                 if (WindowUtilities.isHotkeyServiceStarted())
                     WindowUtilities.killBsHotkeyService();
                 bool isLaunchingProgram = false;
-                Space current = (Space)tmp;
+                Space current = (Space)space;
                 int curProId = Process.GetCurrentProcess().Id;
                 // restart current process with flags 'restart current process id'
-                string pname = " restart " + curProId.ToString();
+                string arguments = " restart " + curProId.ToString();
                 if (!current.isDesktopExisted) {
                     // set launching tag to true when created destkop
                     isLaunchingProgram = true;
                     // A new desktop gets its shell first, then this program with arguments such as
                     // " start 4120"; each wait lets the previous process reach input idle.
-                    pname = " start " + curProId.ToString();
+                    arguments = " start " + curProId.ToString();
                     if (current.createDesktop()) {
-                        Process pro = current.launchExplorer();
-                        pro.WaitForInputIdle();
-                        Process pro3 = current.launchApplication(Application.ExecutablePath, pname);
-                        pro3.WaitForInputIdle();
+                        Process explorer = current.launchExplorer();
+                        explorer.WaitForInputIdle();
+                        Process program = current.launchApplication(Application.ExecutablePath, arguments);
+                        program.WaitForInputIdle();
                     }
 
                 }
@@ -43,8 +43,8 @@ namespace nSpaces.Utilities {
                     current.setDesktopInThread();
                     if (!isLaunchingProgram) {
                         string servicePath = FileUtilities.getServicePath();
-                        Process pp = current.launchApplication(servicePath, string.Empty);
-                        pp.WaitForInputIdle();
+                        Process service = current.launchApplication(servicePath, string.Empty);
+                        service.WaitForInputIdle();
                     }
 
                 }

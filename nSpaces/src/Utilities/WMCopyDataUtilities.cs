@@ -27,10 +27,10 @@ namespace nSpaces.Utilities
         /// <summary>
         /// Tags sent to ask for a hotkey to be registered; each has an unreg_ counterpart below.
         /// </summary>
-        public const string REGISTRY_SWITCHER_HOTKEY = "reg_switcher_hotkey";
-        public const string REGISTRY_PREV_HOTKEY = "reg_pre_hotkey";
-        public const string REGISTRY_NEXT_HOTKEY = "reg_next_hotkey";
-        public const string REGISTRY_SPACE_HOTKEY = "reg_space_hotkey";
+        public const string REGISTER_SWITCHER_HOTKEY = "reg_switcher_hotkey";
+        public const string REGISTER_PREV_HOTKEY = "reg_pre_hotkey";
+        public const string REGISTER_NEXT_HOTKEY = "reg_next_hotkey";
+        public const string REGISTER_SPACE_HOTKEY = "reg_space_hotkey";
         #endregion
 
         #region These constants can only be received in the lParam part when we send a proper updateHotkeys
@@ -38,10 +38,10 @@ namespace nSpaces.Utilities
         /// The space tag value reads "hokey", not "hotkey"; both sides must use this exact string
         /// or the tag will not match.
         /// </summary>
-        public const string UNREGISTRY_SPACE_HOTKEY = "unreg_space_hokey";
-        public const string UNREGISTRY_SWITCHER_HOTKEY = "unreg_switcher_hotkey";
-        public const string UNREGISTRY_PREV_HOTKEY = "unreg_prev_hotkey";
-        public const string UNREGISTRY_NEXT_HOTKEY = "unreg_next_hotkey";
+        public const string UNREGISTER_SPACE_HOTKEY = "unreg_space_hokey";
+        public const string UNREGISTER_SWITCHER_HOTKEY = "unreg_switcher_hotkey";
+        public const string UNREGISTER_PREV_HOTKEY = "unreg_prev_hotkey";
+        public const string UNREGISTER_NEXT_HOTKEY = "unreg_next_hotkey";
         #endregion
 
         #region These tags are defined for the updating request we are going to send

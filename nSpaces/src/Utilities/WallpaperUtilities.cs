@@ -41,13 +41,13 @@ namespace nSpaces.Utilities
         private static readonly object _wallpaperLock = new object();
 
         #region Private methods
-        private static void setReistryKeyForConvertedWallpaper(string path) {
+        private static void setRegistryKeyForConvertedWallpaper(string path) {
             RegistryUtilities.openSubKeyUnderCurrentUserRoot("Control Panel\\Desktop", true);
             RegistryUtilities.setValue("ConvertedWallpaper", path);
             RegistryUtilities.closeSubKeyUnderCurrentUserRoot();
         }
 
-        private static void setReistryKeyForWallpaper(string path) {
+        private static void setRegistryKeyForWallpaper(string path) {
             RegistryUtilities.openSubKeyUnderCurrentUserRoot("Control Panel\\Desktop", true);
             RegistryUtilities.setValue("Wallpaper", path);
             RegistryUtilities.closeSubKeyUnderCurrentUserRoot();
@@ -144,12 +144,12 @@ namespace nSpaces.Utilities
         /// </summary>
         public static void changeWallpaper(String path, WallpaperStyle s)
         {
-            setReistryKeyForConvertedWallpaper(path);
+            setRegistryKeyForConvertedWallpaper(path);
             setWallpaperStyle(s);
             // The file name is fixed, so each change overwrites the previous copy.
             String tempWallpaperPath = FileUtilities.getLocalDataPath() + @"\tmpwallpaper.bmp";
             convertSourceFileToBmp(path, tempWallpaperPath);
-            setReistryKeyForWallpaper(tempWallpaperPath);
+            setRegistryKeyForWallpaper(tempWallpaperPath);
             WinAPIUtilities.SystemParametersInfo(20, 0, tempWallpaperPath, 3);
         }
 
@@ -160,8 +160,8 @@ namespace nSpaces.Utilities
         public static void removeWallpaper(object info)
         {
             WallpaperInfo winfo = (WallpaperInfo)info;
-            setReistryKeyForConvertedWallpaper(winfo.path);
-            setReistryKeyForWallpaper(winfo.path);
+            setRegistryKeyForConvertedWallpaper(winfo.path);
+            setRegistryKeyForWallpaper(winfo.path);
             WinAPIUtilities.SystemParametersInfo(20, 0, winfo.path, 3);
         }
 

@@ -72,12 +72,12 @@ namespace nSpaces.Utilities
             return WMCopyDataUtilities.sendMessage(hService, 0, tag, data);
         }
 
-        public static void sendRegistryHotkeyMessage(string tag, string hotkeyXml)
+        public static void sendRegisterHotkeyMessage(string tag, string hotkeyXml)
         {
             sendMessage(tag, hotkeyXml);
         }
 
-        public static void sendUnregistryHotkeyMessage(string tag)
+        public static void sendUnregisterHotkeyMessage(string tag)
         {
             sendMessage(tag, string.Empty);
         }

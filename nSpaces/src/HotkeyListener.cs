@@ -43,11 +43,10 @@ namespace nSpaces{
             // Message 74 is WM_COPYDATA (0x4A), the channel the helper hotkey service uses to send
             // a tag and a payload to this window's handle.
             if (m.Msg == 74){
-                Boolean result = false;
                 MyHotkey hot = new MyHotkey();
                 StringBuilder msg_type = new StringBuilder(WinAPIUtilities.WmCpyDta_MaxTagLen());
                 StringBuilder msg = new StringBuilder(WinAPIUtilities.WmCpyDta_MaxDataLen());
-                result = WMCopyDataUtilities.getMessage(0, 0, m.LParam.ToInt32(), msg_type, msg);
+                WMCopyDataUtilities.getMessage(0, 0, m.LParam.ToInt32(), msg_type, msg);
                 // The tag must be numeric text; int.Parse throws on an empty or non-numeric tag,
                 // so the message has to be filled in before this switch.
                 switch (int.Parse(msg_type.ToString()))
@@ -82,10 +81,8 @@ namespace nSpaces{
                             if (0 != wp.Length)
                             {
                                 WallpaperInfo wallpaper = new WallpaperInfo();
-                                // The stored integer is parsed by its text, so a value such as 2
-                                // becomes the WallpaperStyle member with value 2, even if no member is
-                                // named for it.
-                                wallpaper.style = (WallpaperUtilities.WallpaperStyle)Enum.Parse(typeof(WallpaperUtilities.WallpaperStyle), wpst.ToString());
+                                // A stored style with no named member is passed on as it is.
+                                wallpaper.style = (WallpaperUtilities.WallpaperStyle)wpst;
                                 wallpaper.path = wp;
                                 WindowUtilities.sendWallpaperChangingMessage(XMLUtilities.toXMLString(wallpaper));
                                 WindowUtilities.sendColorChangingMessage(color);

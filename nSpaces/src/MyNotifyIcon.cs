@@ -39,8 +39,7 @@ namespace nSpaces {
 			
 			// The lock entry is shown only when the settings ask for a password; it is checked
 			// again on each right click.
-			bool isLockItemVisible = s.isPasswordNeeded;
-			_mnuLockItem.Visible = isLockItemVisible;
+			_mnuLockItem.Visible = s.isPasswordNeeded;
 		}
 		
 		private void InitializeComponent() {
@@ -265,7 +264,6 @@ namespace nSpaces {
 			si.UseShellExecute = true;
 			si.Verb = "open";
 			Process.Start(si);
-			si = null;
 		}
 		
 		void MenuQuickStartGuideClicked(object sender, EventArgs e) {
@@ -273,7 +271,6 @@ namespace nSpaces {
 			si.UseShellExecute = true;
 			si.Verb = "open";
 			Process.Start(si);
-			si = null;
 		}
 		
 		void MenuDonationClicked(object sender, EventArgs e) {
@@ -281,7 +278,6 @@ namespace nSpaces {
 			si.UseShellExecute = true;
 			si.Verb = "open";
 			Process.Start(si);
-			si = null;
 		}
 		
 		void MenuUpdateClicked(object sender, EventArgs e) {
@@ -290,7 +286,6 @@ namespace nSpaces {
 			si.UseShellExecute = true;
 			si.Verb = "open";
 			Process.Start(si);
-			si = null;
 		}
 
 		void MenuAboutClicked(object sender, EventArgs e) {

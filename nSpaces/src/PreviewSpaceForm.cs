@@ -138,13 +138,13 @@ namespace nSpaces {
         private void initSpaceLayout() {
             string[] names = new string[] { this._selectedSpace.name };
             string[] tagIndexes = new string[] { this._selectedSpace.tag.name };            
-            Image[] images = new Image[0];
+            Image[] images;
             if (this._selectedSpace.wallpaper.Length !=0 && System.IO.File.Exists(this._selectedSpace.wallpaper))
                 using (Image source = Image.FromFile(this._selectedSpace.wallpaper))
                     images = new Image[] { new Bitmap(source) };
             else 
                 images = new Image[1];
-            bool[] isLocked = new bool[] { this._selectedSpace.password.Length > 0 ? true : false};            
+            bool[] isLocked = new bool[] { this._selectedSpace.password.Length > 0 };            
             this._sl = new SpaceLayout(1, 1, names, tagIndexes, images, isLocked);
 
             this._sl.ThumbnailTop = 20;

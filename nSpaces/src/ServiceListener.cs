@@ -88,7 +88,7 @@ namespace nSpaces
 
                         // Apply the current space's wallpaper, color, tag and applications.
                         String _wall_paper = _selected.wallpaper;
-                        int _wall_paper_style = (int)_selected.WallpaperStyle;
+                        int _wall_paper_style = _selected.WallpaperStyle;
                         int _color = _selected.color;
 
                         // An empty path removes the wallpaper instead of keeping the previous
@@ -96,10 +96,8 @@ namespace nSpaces
                         if (_wall_paper.Length > 0)
                         {
                             WallpaperInfo wi = new WallpaperInfo();
-                            // The stored style goes through its numeric string into
-                            // WallpaperUtilities.WallpaperStyle. Enum.Parse accepts a number even
-                            // when it has no named member, so no value is rejected here.
-                            wi.style = (nSpaces.Utilities.WallpaperUtilities.WallpaperStyle)Enum.Parse(typeof(nSpaces.Utilities.WallpaperUtilities.WallpaperStyle), _wall_paper_style.ToString());
+                            // A stored style with no named member is passed on as it is.
+                            wi.style = (nSpaces.Utilities.WallpaperUtilities.WallpaperStyle)_wall_paper_style;
                             wi.path = _wall_paper;
                             WindowUtilities.sendWallpaperChangingMessage(XMLUtilities.toXMLString(wi));
                         }
@@ -418,32 +416,32 @@ namespace nSpaces
         {
             StringBuilder sb = new StringBuilder();
 
-            // Enum.Parse on the numeric string accepts any integer. Only the combinations listed
-            // get a prefix; any other value, such as Ctrl+Shift+Win, shows just the key name.
-            switch ((nSpaces.Utilities.HotkeyUtilities.KeyFlags)Enum.Parse(typeof(nSpaces.Utilities.HotkeyUtilities.KeyFlags), _Modifiers.ToString()))
+            // Only the combinations listed get a prefix; any other value, such as Ctrl+Shift+Win,
+            // shows just the key name.
+            switch ((nSpaces.Utilities.HotkeyUtilities.KeyFlags)_Modifiers)
             {
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT: sb.Append("Alt");sb.Append("+"); break;
-                case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL: sb.Append("Ctrl"); sb.Append("+"); ; break;
-                case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT: sb.Append("Shift"); sb.Append("+"); ; break;
+                case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL: sb.Append("Ctrl"); sb.Append("+"); break;
+                case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT: sb.Append("Shift"); sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_WIN: sb.Append("Win");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL:
                     sb.Append("Alt");sb.Append("+");sb.Append("Ctrl");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT:
-                    sb.Append("Alt");sb.Append("+");; sb.Append("Shift");sb.Append("+"); break;
+                    sb.Append("Alt");sb.Append("+"); sb.Append("Shift");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_WIN:
-                    sb.Append("Alt");sb.Append("+");;sb.Append("Win");sb.Append("+"); break;
+                    sb.Append("Alt");sb.Append("+");sb.Append("Win");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT:
-                    sb.Append("Ctrl");sb.Append("+");;sb.Append("Shift");sb.Append("+"); break;
+                    sb.Append("Ctrl");sb.Append("+");sb.Append("Shift");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_WIN:
-                    sb.Append("Ctrl");sb.Append("+");; sb.Append("Win");sb.Append("+"); break;
+                    sb.Append("Ctrl");sb.Append("+"); sb.Append("Win");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_WIN | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT:
                     // The Shift+Win case prints Shift first, unlike the Alt, Ctrl, Shift, Win
                     // order used in the other cases.
-                    sb.Append("Shift");sb.Append("+");;sb.Append("Win");sb.Append("+"); break;
+                    sb.Append("Shift");sb.Append("+");sb.Append("Win");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT:
-                    sb.Append("Alt");sb.Append("+");; sb.Append("Ctrl");sb.Append("+");;sb.Append("Shift");sb.Append("+"); break;
+                    sb.Append("Alt");sb.Append("+"); sb.Append("Ctrl");sb.Append("+");sb.Append("Shift");sb.Append("+"); break;
                 case nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_ALT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_CONTROL | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_SHIFT | nSpaces.Utilities.HotkeyUtilities.KeyFlags.MOD_WIN:
-                    sb.Append("Alt");sb.Append("+");; sb.Append("Ctrl");sb.Append("+");;sb.Append("Shift");sb.Append("+");;sb.Append("Win");sb.Append("+"); break;
+                    sb.Append("Alt");sb.Append("+"); sb.Append("Ctrl");sb.Append("+");sb.Append("Shift");sb.Append("+");sb.Append("Win");sb.Append("+"); break;
             }
             return sb.Append(_hotkey.ToString()).ToString();
         }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Microsoft.Win32.SafeHandles;
 using nSpaces.Utilities;
 using BS_Hotkey_Hook_Service;
 

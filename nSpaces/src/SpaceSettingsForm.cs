@@ -490,8 +490,7 @@ namespace nSpaces
             WindowUtilities.highlightSpaceLayout(box.Name, Color.YellowGreen);
             // Thumbnail buttons show a 1-based number, so subtract 1 to get the position in
             // _spaces.
-            Space spc = _spaces.ElementAt(int.Parse(box.Text) - 1);
-            _selectedSpace = spc;
+            _selectedSpace = _spaces.ElementAt(int.Parse(box.Text) - 1);
             tabControl1.Enabled = true;
             if (_selectedSpace != null)
             {
@@ -771,23 +770,19 @@ namespace nSpaces
         {
             // All four modifier boxes are combined on each change, so the stored value always
             // reflects the whole set of boxes, not just the one that changed.
-            int mod = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
-            _selectedSpace.HotKey.Modifiers = mod;
+            _selectedSpace.HotKey.Modifiers = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
         }
         void chkShift_CheckStateChanged(object sender, EventArgs e)
         {
-            int mod = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
-            _selectedSpace.HotKey.Modifiers = mod;
+            _selectedSpace.HotKey.Modifiers = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
         }
         void chkCtrl_CheckStateChanged(object sender, EventArgs e)
         {
-            int mod = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
-            _selectedSpace.HotKey.Modifiers = mod;
+            _selectedSpace.HotKey.Modifiers = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
         }
         void chkAlt_CheckStateChanged(object sender, EventArgs e)
         {
-            int mod = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
-            _selectedSpace.HotKey.Modifiers = mod;
+            _selectedSpace.HotKey.Modifiers = WindowUtilities.setModifiers(chkAlt, chkCtrl, chkShift, chkWin);
         }
         /// <summary>
         /// Get a spaceLayout value
@@ -804,12 +799,9 @@ namespace nSpaces
             // adjustThumbnailPanelSize fits the panel.
             layout.ThumbnailWidth = 125;
             layout.ThumbnailHeight = 75;
-            //event
-            SpaceLayout.KeyUpEventHandler kup = new SpaceLayout.KeyUpEventHandler(picBox_KeyUp);
-            SpaceLayout.ClickEventHandler c = new SpaceLayout.ClickEventHandler(picBox_Click);
-            SpaceLayout.DragDropEventHandler dDrop = new SpaceLayout.DragDropEventHandler(picBox_DragDrop);
             //set tableLayout
-            WindowUtilities.setSpaceLayout(layout, panel2, kup, c, dDrop, 40, tabIndex, true);
+            WindowUtilities.setSpaceLayout(layout, panel2, new SpaceLayout.KeyUpEventHandler(picBox_KeyUp),
+                new SpaceLayout.ClickEventHandler(picBox_Click), new SpaceLayout.DragDropEventHandler(picBox_DragDrop), 40, tabIndex, true);
             return layout;
         }
 
@@ -1076,16 +1068,15 @@ namespace nSpaces
         {
             ComboBox cmb = (ComboBox)sender;
             DictionaryEntry de = (DictionaryEntry)cmb.SelectedItem;
-            // DictionaryEntry.Key is a boxed int from the enum cast in the constructor, so it
-            // round-trips through its string form.
-            _selectedSpace.tag.postion = int.Parse(de.Key.ToString());
+            // DictionaryEntry.Key is a boxed int from the enum cast in the constructor.
+            _selectedSpace.tag.postion = (int)de.Key;
         }
 
         private void cmbWallpaperStyle_SelectionChangeCommitted(object sender, EventArgs e)
         {
             ComboBox cmb = (ComboBox)sender;
             DictionaryEntry de = (DictionaryEntry)cmb.SelectedItem;
-            _selectedSpace.WallpaperStyle = int.Parse(de.Key.ToString());
+            _selectedSpace.WallpaperStyle = (int)de.Key;
         }
 
         private void clbApps_ItemCheck(object sender, ItemCheckEventArgs e)
@@ -1120,9 +1111,8 @@ namespace nSpaces
         private void numOpacity_ValueChanged(object sender, EventArgs e)
         {
             NumericUpDown opacity = (NumericUpDown)sender;
-            // numOpacity is bounded 0–255 with no decimals, so its decimal Value prints as a plain
-            // integer that int.Parse accepts.
-            _selectedSpace.tag.opacity = int.Parse(opacity.Value.ToString());
+            // numOpacity is bounded 0–255 with no decimals.
+            _selectedSpace.tag.opacity = (int)opacity.Value;
         }
         #endregion
     }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -56,13 +55,9 @@ namespace nSpaces
                     g.DrawString(_text, _default_font, brush, new PointF(0f, 0f));
                     brush.Dispose();
                 }
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    bmp.Save(ms, ImageFormat.Png);
-                    // This copy outlives the using block, which disposes bmp. SetBitmap uses it
-                    // when the form loads.
-                    _bitmap = new Bitmap(bmp);
-                }
+                // This copy outlives the using block, which disposes bmp. SetBitmap uses it when
+                // the form loads.
+                _bitmap = new Bitmap(bmp);
             }
         }
 

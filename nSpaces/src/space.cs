@@ -284,8 +284,7 @@ namespace nSpaces
             }
             using (System.Drawing.Image source = System.Drawing.Bitmap.FromFile(_wallpaper))
             {
-                System.Drawing.Bitmap img = new System.Drawing.Bitmap(source, s);
-                _image = img;
+                _image = new System.Drawing.Bitmap(source, s);
             }
         }
 

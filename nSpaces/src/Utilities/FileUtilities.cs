@@ -30,8 +30,7 @@ namespace nSpaces.Utilities
         {
             // Holds one XML file per space. This folder is not created here, so createFolder must
             // run before files are written.
-            string localeDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + _AppName + "\\Data";
-            return localeDir;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + _AppName + "\\Data";
         }       
 
         public static bool create(String text, String filename)

@@ -68,8 +68,7 @@ namespace nSpaces.Utilities {
         }
         public static void batchNewSpace(int nums, Spaces spaces) {
             for (int i = 0; i < nums; i++) {
-                Space ns = null;
-                ns = new Space();
+                Space ns = new Space();
                 // Read after each AddLast, so with 3 spaces and nums 2 this adds "Space 4" and
                 // "Space 5", provided AddLast grows Count.
                 ns.Index = spaces.Count + 1;

@@ -96,7 +96,6 @@ namespace nSpaces.Utilities
             using (Image img = Image.FromFile(sourceFilePath))
             {
                 img.Save(tempBmpFilePath, System.Drawing.Imaging.ImageFormat.Bmp);
-                img.Dispose();
             }
         }
         #endregion

@@ -62,7 +62,7 @@ namespace nSpaces{
                         // because a refresh can change any of them.
                         foreach (Space s in _spaces)
                         {
-                            WindowUtilities.sendRegisterHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(s.HotKey));
+                            WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_SPACE_HOTKEY, XMLUtilities.toXMLString(s.HotKey));
                             if (s.name.Equals(Onyeyiri.Desktop.GetCurrent().DesktopName))
                             {
                                 sp = s;
@@ -94,9 +94,9 @@ namespace nSpaces{
                             }
                         }
 
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_SWITCHER_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_PREV_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_NEXT_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
 
                         if (null != sp && null != sp.apps && 0 != sp.apps.Count)
                         {

@@ -4,6 +4,7 @@ using System.Text;
 using Onyeyiri;
 
 using nSpaces.Utilities;
+using nSpaces.Constants;
 using BS_Hotkey_Hook_Service;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,15 +54,15 @@ namespace nSpaces
                     // "bs_bsl" stands for "BriririxService_Alvavellistener", means that
                     // briririx service tries to get briririx listener's attention.    
 
-                    case "bs_bsl":
+                    case WMCopyDataUtilities.BS_SERVICE_LOADED:
                         // Settings and spaces are reloaded before any registration request, so the
                         // service receives the hotkeys as they are now stored rather than those
                         // loaded at start-up.
                         _setting.init();
                         _spaces.init();
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_switcher_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_pre_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
-                        WindowUtilities.sendRegisterHotkeyMessage("reg_next_hotkey", XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_SWITCHER_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfSwitcher));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_PREV_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfShowPreWin));
+                        WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_NEXT_HOTKEY, XMLUtilities.toXMLString(_setting.HotkeyOfShowNextWin));
                         // Stays null when no space name equals the current desktop's name, as when
                         // the space of this desktop was removed; nothing is applied then.
                         Space _selected = null;
@@ -72,7 +73,7 @@ namespace nSpaces
                                 _selected = sp;
                             }
                             _space_name = sp.name;
-                            WindowUtilities.sendRegisterHotkeyMessage("reg_space_hotkey", XMLUtilities.toXMLString(sp.HotKey));
+                            WindowUtilities.sendRegisterHotkeyMessage(WMCopyDataUtilities.REGISTER_SPACE_HOTKEY, XMLUtilities.toXMLString(sp.HotKey));
                         }
                         // Failures reported by the service so far are shown once and the table is
                         // then cleared. Replies that come after this point wait for a
@@ -108,8 +109,8 @@ namespace nSpaces
                         WindowUtilities.sendColorChangingMessage(_color);
 
                         // A tag is drawn only when it is not fully transparent and its position is
-                        // not 1000, the default that new Tag objects get.
-                        if (_selected.tag.opacity > 0 && _selected.tag.postion != 1000)
+                        // not None, the default that new Tag objects get.
+                        if (_selected.tag.opacity > 0 && _selected.tag.postion != (int)TagPostion.None)
                         {
                             WindowUtilities.sendShowTagOnDesktopMessage(XMLUtilities.toXMLString(_selected.tag));
                         }
@@ -148,40 +149,40 @@ namespace nSpaces
                         break;
                     // "bs_sess" stands for "BriririxService_Switcherhotkey_Set" , means that
                     // switcher's hotkey will be set.
-                    case "bs_sess":
+                    case WMCopyDataUtilities.SHOW_WINDOWS_SPACE_SWITCHER:
                         Program._SwitcherHotkey_OnHotkey();
                         break;
                     // "bs_swsp" stands for "BriririxService_Switcherhotkey_Set", means that
                     // previous or next space's thumbnail will be shown.
-                    case "bs_swsp":
+                    case WMCopyDataUtilities.SHOW_WINDOWS_SPACE_PREVIEW:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         Program._PreviewFormHotkey_OnHotkey(hotkey);
                         break;
                     // "bs_ss" stands for "BriririxService_SpaceSwitching", means that
                     // current space is to be switched.
-                    case "bs_ss":
+                    case WMCopyDataUtilities.SHOW_SPACE:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         Program._SpaceHotkey_OnHotkey(hotkey);
                         break;
-                    // "1000" stands for HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER: the
-                    // switcher's hotkey could not be registered. The service sends "check_app_key"
-                    // after each failure, which clears the table before the next one arrives.
-                    case "1000":
+                    // The switcher's hotkey could not be registered. The service sends
+                    // "check_app_key" after each failure, which clears the table before the next
+                    // one arrives.
+                    case HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
-                        _failed_hotkeys_table.Add("1000", hotkey);
+                        _failed_hotkeys_table.Add(HotkeyRegsiteredFailedContants.HOTKEY_FOR_SWITCHER, hotkey);
                         break;
-                    // "1002" stands for HOTKEY_FOR_NEXT_SPACE: the next space's hotkey failed.
-                    case "1002":
+                    // The next space's hotkey failed.
+                    case HotkeyRegsiteredFailedContants.HOTKEY_FOR_NEXT_SPACE:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
-                        _failed_hotkeys_table.Add("1002", hotkey);
+                        _failed_hotkeys_table.Add(HotkeyRegsiteredFailedContants.HOTKEY_FOR_NEXT_SPACE, hotkey);
                         break;
-                    // "1001" stands for HOTKEY_FOR_PREVIOUS_SPACE: the previous space's hotkey failed.
-                    case "1001":
+                    // The previous space's hotkey failed.
+                    case HotkeyRegsiteredFailedContants.HOTKEY_FOR_PREVIOUS_SPACE:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
-                        _failed_hotkeys_table.Add("1001", hotkey);
+                        _failed_hotkeys_table.Add(HotkeyRegsiteredFailedContants.HOTKEY_FOR_PREVIOUS_SPACE, hotkey);
                         break;
-                    // "1003" stands for HOTKEY_FOR_SPACE: a space's hotkey failed.
-                    case "1003":
+                    // A space's hotkey failed.
+                    case HotkeyRegsiteredFailedContants.HOTKEY_FOR_SPACE:
                         hotkey = (MyHotkey)XMLUtilities.toObject(builder_data.ToString(), hotkey);
                         // The replies come after all registrations are sent, so the space is the
                         // one whose hotkey failed, not the last one sent.
@@ -192,18 +193,18 @@ namespace nSpaces
                                 _space_name = sp.name;
                             }
                         }
-                        // The "1003" failures since the last reset form share one dictionary keyed
+                        // The space failures since the last reset form share one dictionary keyed
                         // by space name; a space that fails again replaces its entry.
                         _space_hotkeys[_space_name] = hotkey;
-                        _failed_hotkeys_table.Add("1003", _space_hotkeys);
+                        _failed_hotkeys_table.Add(HotkeyRegsiteredFailedContants.HOTKEY_FOR_SPACE, _space_hotkeys);
                         break;
-                    case "check_app_key":
+                    case WMCopyDataUtilities.CHECK_APP_HOTKEY:
                         if (_failed_hotkeys_table.Count > 0)
                         {
                             showResetKeyForm();
                         }
                         break;
-                    case "check_space_key":
+                    case WMCopyDataUtilities.CHECK_SPACE_HOTKEY:
                         if (_failed_hotkeys_table.Count > 0)
                         {
                             showResetKeyForm();
@@ -318,7 +319,7 @@ namespace nSpaces
 		#endregion
     }
     /// <summary>
-    /// Label drawn on a desktop. Position 1000 is the default and means it is not shown; opacity 0
+    /// Label drawn on a desktop. Position None is the default and means it is not shown; opacity 0
     /// also hides it.
     /// </summary>
     [Serializable]
@@ -374,7 +375,7 @@ namespace nSpaces
 
         private string _name = string.Empty;
         private int _color = System.Drawing.Color.Gray.ToArgb();
-        private int _postion = 1000;
+        private int _postion = (int)TagPostion.None;
         private int _opacity = 255;
     }
     /// <summary>

@@ -274,9 +274,10 @@ namespace nSpaces
 
         private void setImage()
         {
-            // The thumbnail is stretched to 250x150, so the aspect ratio is not kept. A picture
-            // that is gone leaves no thumbnail; the file is released once it is copied.
-            System.Drawing.Size s = new System.Drawing.Size(250, 150);
+            // The thumbnail is stretched to the switcher's thumbnail size, so the aspect ratio is
+            // not kept. A picture that is gone leaves no thumbnail; the file is released once it
+            // is copied.
+            System.Drawing.Size s = new System.Drawing.Size(SpaceSwitcherFormConstants.SPACE_THUMBNAIL_WIDTH, SpaceSwitcherFormConstants.SPACE_THUMBNAIL_HEIGHT);
             if (!System.IO.File.Exists(_wallpaper))
             {
                 _image = null;

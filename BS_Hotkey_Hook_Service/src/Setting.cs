@@ -122,7 +122,7 @@ namespace BS_Hotkey_Hook_Service
                 _myShowNextHotkey = new nSpaces.MyHotkey(d.hotkey_show_next_win, d.modifiers_show_next_win);
                 save();
             }
-            loadFormUserSettings();
+            loadFromUserSettings();
         }
 
         public void save() {
@@ -130,7 +130,7 @@ namespace BS_Hotkey_Hook_Service
             FileUtilities.update(XMLUtilities.toXMLString(this), FileUtilities.getSettingFilePath());
         }
 
-        private void loadFormUserSettings() {
+        private void loadFromUserSettings() {
             Setting temp = (Setting)XMLUtilities.toObject(FileUtilities.read(FileUtilities.getSettingFilePath()),_instance);
             // From here getInstance returns the object read from the file. The copies below keep
             // this object, which earlier callers of getInstance may still hold, in step with it.

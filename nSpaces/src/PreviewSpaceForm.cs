@@ -12,17 +12,11 @@ namespace nSpaces {
     /// </summary>
     public class PreviewSpaceForm : Form {
         public delegate void ClosedHandler();
-        private ClosedHandler cl;
         /// <summary>
         /// Hides Form.Closed; raised from FormClosed, so subscribers run only once the form has
         /// actually closed.
         /// </summary>
-        public new event ClosedHandler Closed {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { cl += value; }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { cl -= value; }
-        }
+        public new event ClosedHandler Closed;
         private IContainer components = null;
         private Label lblQuickPreview;
         public PreviewSpaceForm() {
@@ -51,8 +45,8 @@ namespace nSpaces {
         void PreviewSpaceForm_FormClosed(object sender, FormClosedEventArgs e) {
             
             // Nothing is raised when no handler is subscribed.
-            if (cl != null)
-                cl();
+            if (Closed != null)
+                Closed();
         }
         void PreviewSpaceForm_Load(object sender, EventArgs e) {
             initSpaceLayout();

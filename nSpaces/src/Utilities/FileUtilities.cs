@@ -15,9 +15,9 @@ namespace nSpaces.Utilities
         {
         }             
         
-        public static void setAppName(string var)
+        public static void setAppName(string name)
         {
-            _AppName = var;
+            _AppName = name;
         }
 
         public static string getSettingFilePath()

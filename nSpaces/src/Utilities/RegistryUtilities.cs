@@ -36,11 +36,11 @@ namespace nSpaces.Utilities
             _key.SetValue(name, value);
         }
 
-        public static string getValue(string subKey)
+        public static string getValue(string name)
         {
             if (_key == null) throw new ArgumentException("nSpaces can't open the key in registry, please check your permission");
 
-            return (string)_key.GetValue(subKey);
+            return (string)_key.GetValue(name);
         }
    
         public static void deleteValue(string name)

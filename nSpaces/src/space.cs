@@ -393,8 +393,8 @@ namespace nSpaces
             newSpace.color = this.color;
             newSpace.tag = this.tag;
             newSpace.TileWallpaper = this.TileWallpaper;
-            // A non-empty path reloads the thumbnail from disk here, which throws if the file is
-            // gone.
+            // A non-empty path reloads the thumbnail from disk here; a file that is gone leaves
+            // the copy without one.
             newSpace.wallpaper = this.wallpaper;
             newSpace.WallpaperStyle = this.WallpaperStyle;
 

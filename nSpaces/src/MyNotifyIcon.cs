@@ -115,11 +115,14 @@ namespace nSpaces {
 		/// </summary>
 		private void initSpacesMenu() {
 			if (_tsmSpace.DropDownItems.Count > 0) {
-				// The scaled thumbnails were made for these items; the spaces keep their own.
-				foreach (ToolStripItem item in _tsmSpace.DropDownItems) {
+				// The scaled thumbnails were made for these items; the spaces keep their own. They
+				// are released once the items are out of the submenu, which lays them out as it clears.
+				ToolStripItem[] items = new ToolStripItem[_tsmSpace.DropDownItems.Count];
+				_tsmSpace.DropDownItems.CopyTo(items, 0);
+				_tsmSpace.DropDownItems.Clear();
+				foreach (ToolStripItem item in items) {
 					if (item.Image != null) item.Image.Dispose();
 				}
-				_tsmSpace.DropDownItems.Clear();
 			}
 			
 			foreach (Space space in _spaces) {

@@ -203,8 +203,20 @@ namespace nSpaces.Tests
         [Fact]
         public void SpaceSettingsAddARowAndSaveWritesTheNewSpaces()
         {
-            SpaceSettingsForm form = new SpaceSettingsForm();
-            form.Show();
+            // Space 2 has a picture, and the Spaces submenu has been shown with its thumbnail: Save
+            // rebuilds that submenu.
+            string picture = Path.Combine(Path.GetTempPath(), "nspaces_tests_" + Guid.NewGuid().ToString("N") + ".png");
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(64, 48))
+                bmp.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            Space space2 = Spaces.getInstance().First(s => s.name == "Space 2");
+            space2.wallpaper = picture;
+            space2.save();
+            _icon.updateSpaceMenu();
+            ToolStripMenuItem spaces = (ToolStripMenuItem)menuItem("Spaces");
+            spaces.ShowDropDown();
+            spaces.HideDropDown();
+            menuItem("Space settings").PerformClick();
+            SpaceSettingsForm form = TestEnvironment.openForm<SpaceSettingsForm>();
             Application.DoEvents();
             // Nothing can be typed before a space is picked.
             Assert.False(((TextBox)TestEnvironment.field(form, "txtLabel")).Enabled);
@@ -219,6 +231,8 @@ namespace nSpaces.Tests
             Assert.Equal(3, Setting.getInstance().SwitcherRows);
             Assert.Equal(6, Spaces.getInstance().Count);
             Assert.Equal("Mail", Spaces.getInstance().Last.Value.tag.name);
+            Assert.NotNull(spaces.DropDownItems["Space 2"].Image);
+            File.Delete(picture);
         }
 
         [Fact]
